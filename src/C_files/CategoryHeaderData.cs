@@ -1,0 +1,4 @@
+public class CategoryHeaderData : LeaderboardData {
+    public string leftText;
+    public string rightText;
+}

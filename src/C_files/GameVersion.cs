@@ -1,0 +1,16 @@
+using UnityEngine;
+using UnityEngine.Assertions;
+using UnityEngine.UI;
+
+public class GameVersion : MonoBehaviour {
+    [SerializeField]
+    Text versionField;
+
+	
+	void Awake () {
+        string version = CurrentBundleVersion.version;
+        if (version != null) {
+            versionField.text = "Ver. " + version;
+        }
+	}
+}
