@@ -13,7 +13,7 @@ public class SubBrain : MonoBehaviour
 	private float initVertPos;
 	private Transform myTransform;
 
-	private HeroState state = HeroState.Inactive;
+	private HeroState state = HeroState.Locked;
 
 
 	void Awake()
@@ -68,7 +68,7 @@ public class SubBrain : MonoBehaviour
 
 	private void setHeroLook()
 	{
-		if(state == HeroState.Inactive)
+		if(state == HeroState.Locked)
 		{
 			attributeRenderer.sprite = LevelManager.Instance.getPadlockSprite();
 			attributeRenderer.gameObject.SetActive(true);

@@ -1,6 +1,9 @@
 using UnityEngine;
 using DG.Tweening;
 
+public enum FingerMove {Up_Down, Down_Up, Left_To_Right, Right_To_Left}
+public enum FingerDir {Up, Down, Left, Right}
+
 public class FingerEffect : MonoBehaviour {
     [SerializeField]
     RectTransform myTransform; //własny transform obrazka pod palcem

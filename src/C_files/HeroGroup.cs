@@ -1,9 +1,10 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 
 using System;
 using System.Collections.Generic;
 
+
+public enum HeroState {Locked, Unlocked, Passed}
 
 [Serializable]
 public class HeroGroup {

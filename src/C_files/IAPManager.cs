@@ -1,7 +1,10 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 
 
+
+public delegate void AfterBuyFunc();
+public delegate void AfterBuyFuncIntParam(int value);
+public delegate void AfterBuyFuncStringParam(string value);
 
 public class IAPManager : MonoBehaviour {
     public static IAPManager Instance;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Newtonsoft.Json;
-using ES2Types;
 
 
 

@@ -1,5 +1,7 @@
 using UnityEngine;
 
+public enum FallDirection {Left, Right}
+
 public class RockFallElem  {
 
 	private int x;

@@ -207,7 +207,7 @@ public class ThemeManager : MonoBehaviour
         backgroundScale = scale;
 
         RatioType type = LevelManager.Instance.getRatioType();
-        if (type != RatioType.RATIO_16_9)
+        if (type != RatioType.Ratio_16_9)
         {
             float posDiff = (deviation - 1f) * 0.5f / basePosDiff;
             backgroundVerticalPos = posDiff;

@@ -10,6 +10,9 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
+public enum GameState {None, Selecting, WaitingForMoveToEnd, WaitingForUndo, WaitingForHintEnd, WaitingForTip, LevelComplete, LackOfMove, LackOfProperMove}
+public enum BigActionType {None, Move, Undo, Hint}
+
 public class PlayManagerPhysics : MonoBehaviour
 {
     public static PlayManagerPhysics Instance;

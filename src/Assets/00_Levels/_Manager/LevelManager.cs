@@ -7,6 +7,10 @@ using Newtonsoft.Json;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
+public enum OpenMenuType {StartGame, Heroes, Boards, FortuneWheel}
+public enum RatioType {Unknown, Ratio_16_9, Ratio_15_9, Ratio_16_10, Ratio_4_3, Ratio_18_5_9, Ratio_3_2, Ratio_5_4}
+public enum DeviceType {SMALL_RES, MEDIUM_RES, HI_RES, EXTREME_RES}
+
 public class LevelManager : MonoBehaviour
 {
     public static LevelManager Instance;
@@ -14,6 +18,12 @@ public class LevelManager : MonoBehaviour
     public static int devHeroToUnlock = 1;
     public static float wheelSizeInPixels = 500;
     public static int BRAIN_HEROES = 20;
+    public static int BRAIN_HEROES_1 = 1;
+    public static int BRAIN_HEROES_3 = 3;
+    public static int MAX_BOARDS_PER_HERO_2 = 2;
+    public static int MAX_BOARDS_PER_HERO_3 = 3;
+    public static int MAX_BOARDS_PER_HERO_5 = 5;
+    public static int MAX_BOARDS_PER_HERO_7 = 7;
     public static int MAX_BOARDS_PER_HERO = 20;
     public static int CHESTS_QUANTITY = 5;
 

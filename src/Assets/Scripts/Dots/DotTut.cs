@@ -2,7 +2,6 @@ using UnityEngine;
 using DG.Tweening;
 using System;
 using System.Collections.Generic;
-using DG.Tweening.Plugins.Options;
 using HedgehogTeam.EasyTouch;
 using TMPro;
 
@@ -445,7 +444,7 @@ public class DotTut : MonoBehaviour
     
     public void runRockFallTween(FallDirection dir, int endRow) {
         int actRow = row + 1;
-        int actCol = dir == FallDirection.LEFT ? col - 1 : col + 1;
+        int actCol = dir == FallDirection.Left ? col - 1 : col + 1;
 
         if (TutorialManager.Instance == null) {
             return;
@@ -459,7 +458,7 @@ public class DotTut : MonoBehaviour
         Vector3[] vecs = new Vector3[4];
         float stepTime = 0.2f;
         
-        if (dir == FallDirection.LEFT) {
+        if (dir == FallDirection.Left) {
             vecs[0] = new Vector3(start.x, start.y, 0);
             vecs[1] = new Vector3((start.x - 0.37f), (start.y - 0.07f), 0);
             vecs[2] = new Vector3((start.x - 0.74f), (start.y - 0.29f), 0);
@@ -494,7 +493,7 @@ public class DotTut : MonoBehaviour
     
     public void runRockFallTweenOld(FallDirection dir, int endRow) {
         int actRow = row + 1;
-        int actCol = dir == FallDirection.LEFT ? col - 1 : col + 1;
+        int actCol = dir == FallDirection.Left ? col - 1 : col + 1;
 
         if (TutorialManager.Instance != null) {
             actMoveHistory = new MoveHistory(new Place(row, col), new Place(actRow, actCol));
@@ -509,7 +508,7 @@ public class DotTut : MonoBehaviour
                 vecs = new Vector3[4];
             }
             
-            if (dir == FallDirection.LEFT) {
+            if (dir == FallDirection.Left) {
                 vecs[0] = new Vector3(start.x, start.y, 0);
                 vecs[1] = new Vector3((start.x - 0.37f), (start.y - 0.07f), 0);
                 vecs[2] = new Vector3((start.x - 0.74f), (start.y - 0.29f), 0);

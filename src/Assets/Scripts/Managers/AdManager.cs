@@ -4,6 +4,10 @@ using System.Collections.Generic;
 using ChartboostSDK;
 using UnityEngine.Advertisements;
 
+public enum AdOrder {UnityAds, Chartboost, AdColony}
+public enum AdType {ShopAd, DontWaitAd, DoubleCoinsAd}
+public enum AdResult {None, Success, Skip, Fail}
+
 public class AdManager : MonoBehaviour {
     public static AdManager Instance;
     bool activeAgeGate;

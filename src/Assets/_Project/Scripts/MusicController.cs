@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 
+public enum MusicType {Main, GamePlay}
+
 public class MusicController : MonoBehaviour
 {
     public static MusicController Instance;

@@ -547,7 +547,7 @@ public class Dot : MonoBehaviour
     public void runRockFallTween(FallDirection dir, int endRow)
     {
         int actRow = row + 1;
-        int actCol = (dir == FallDirection.LEFT) ? col - 1 : col + 1;
+        int actCol = (dir == FallDirection.Left) ? col - 1 : col + 1;
 
         if (PlayManagerPhysics.Instance == null)
         {
@@ -568,7 +568,7 @@ public class Dot : MonoBehaviour
         float tweenTime = 0.2f;
 
 
-        if (dir == FallDirection.LEFT)
+        if (dir == FallDirection.Left)
         {
             path[0] = new Vector3(actPos.x, actPos.y, 0);
             path[1] = new Vector3(actPos.x - 0.37f, actPos.y - 0.07f, 0);
@@ -615,7 +615,7 @@ public class Dot : MonoBehaviour
     public void runRockFallTweenOld(FallDirection dir, int endRow)
     {
         int actRow = row + 1;
-        int actCol = (dir == FallDirection.LEFT) ? col - 1 : col+1;
+        int actCol = (dir == FallDirection.Left) ? col - 1 : col+1;
 
         if (PlayManagerPhysics.Instance != null)
         {
@@ -635,7 +635,7 @@ public class Dot : MonoBehaviour
             {
                 path = new Vector3[4];
             }
-            if (dir == FallDirection.LEFT)
+            if (dir == FallDirection.Left)
             {
                 path[0] = new Vector3(actPos.x, actPos.y, 0);
                 path[1] = new Vector3(actPos.x - 0.37f, actPos.y - 0.07f, 0);

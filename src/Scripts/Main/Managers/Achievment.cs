@@ -1,6 +1,8 @@
 using System.Text.RegularExpressions;
 
 
+public delegate int AchievCheckFunction(int range);
+
 public class Achievment
 {
     private bool completed;

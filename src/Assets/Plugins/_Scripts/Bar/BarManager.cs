@@ -4,6 +4,8 @@ using HedgehogTeam.EasyTouch;
 using DG.Tweening;
 using Vectrosity;
 
+public enum BarType {Heroes, Boards}
+
 public class BarManager : MonoBehaviour
 {
     public static BarManager Instance;
@@ -51,7 +53,7 @@ public class BarManager : MonoBehaviour
     private int subBrainsQuantity = LevelManager.MAX_BOARDS_PER_HERO;
     private int showingBrainsQuantity = LevelManager.BRAIN_HEROES;
     private int showingChestsQuantity = LevelManager.CHESTS_QUANTITY;
-    private BarType actBarType = BarType.Brains;
+    private BarType actBarType = BarType.Heroes;
 
     private float leftBound = -2.15f;
     private float rightBound = 2.15f;
@@ -232,7 +234,7 @@ public class BarManager : MonoBehaviour
             lfVal = 0f;
         }
 
-        if (actBarType == BarType.Brains)
+        if (actBarType == BarType.Heroes)
         {
             for (int i = 0; i < showingBrainsQuantity; i++)
             {
@@ -386,7 +388,7 @@ public class BarManager : MonoBehaviour
             }
         }
 
-        if (actBarType == BarType.Brains)
+        if (actBarType == BarType.Heroes)
         {
             mainHandlesPack.position += new Vector3(actDistToMove, 0f, 0f);
 
@@ -760,7 +762,7 @@ public class BarManager : MonoBehaviour
 
     public void hideBrains()
     {
-        if (actBarType == BarType.Brains)
+        if (actBarType == BarType.Heroes)
         {
             for (int i = 0; i < showingBrainsQuantity; i++)
             {
@@ -802,7 +804,7 @@ public class BarManager : MonoBehaviour
 
     public bool anyBrainsShowing()
     {
-        if (actBarType == BarType.Brains)
+        if (actBarType == BarType.Heroes)
         {
             return brains[0].gameObject.activeSelf;
         }
@@ -822,7 +824,7 @@ public class BarManager : MonoBehaviour
             restoreInitPositions();
         }
 
-        if (actBarType == BarType.Brains)
+        if (actBarType == BarType.Heroes)
         {
             for (int i = 0; i < showingBrainsQuantity; i++)
             {
@@ -915,7 +917,7 @@ public class BarManager : MonoBehaviour
 
     private void restoreInitPositions()
     {
-        if (actBarType == BarType.Brains)
+        if (actBarType == BarType.Heroes)
         {
             for (int i = 0; i < showingBrainsQuantity; i++)
             {

@@ -8,9 +8,6 @@ using UnityEngine.SceneManagement;
 using HedgehogTeam.EasyTouch;
 using DG.Tweening;
 using TMPro;
-using Opencoding.CommandHandlerSystem;
-using Mad;
-using VoxelBusters.NativePlugins;
 
 public class MenuManager : MonoBehaviour
 {

@@ -84,7 +84,7 @@ public class AchievsMan : MonoBehaviour
 
         actRatioType = LevelManager.Instance.getRatioType();
 
-        if (actRatioType == RatioType.Ratio18_5_9) {
+        if (actRatioType == RatioType.Ratio_18_5_9) {
             upperBound = 24.5f;
         }
 
@@ -216,7 +216,7 @@ public class AchievsMan : MonoBehaviour
 
                     float scale = BASE_SLOT_SCALE;
 
-                    if (actRatioType == RatioType.Ratio18_5_9) {
+                    if (actRatioType == RatioType.Ratio_18_5_9) {
                         scale = BASE_SLOT_SCALE_18_5_9;
                     }
 
@@ -284,7 +284,7 @@ public class AchievsMan : MonoBehaviour
 
         float verticalCellMove = 1.5f;
 
-        if (actRatioType == RatioType.Ratio18_5_9) {
+        if (actRatioType == RatioType.Ratio_18_5_9) {
             verticalCellMove = SWIPE_MAX_TIME; // some gap are to smal on 18_5:9 ratio so we must move them a bit
         }
 
@@ -347,7 +347,7 @@ public class AchievsMan : MonoBehaviour
             if (viewportPos.y >= 0 && viewportPos.y <= 1f) {
                 slotsInCamera.Add(true);
 
-                if (actRatioType == RatioType.Ratio18_5_9) {
+                if (actRatioType == RatioType.Ratio_18_5_9) {
                     newSlot.transform.localScale = new Vector3(BASE_SLOT_SCALE_18_5_9, BASE_SLOT_SCALE_18_5_9, 1);
                 }
             }

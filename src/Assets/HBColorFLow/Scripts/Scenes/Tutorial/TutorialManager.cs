@@ -2182,7 +2182,7 @@ public class TutorialManager : MonoBehaviour {
 
 		tipWindow.gameObject.SetActive(true);
 		actTipWindow=tipWindow;
-		if (actRatioType==RatioType.Ratio3x4) {
+		if (actRatioType==RatioType.Ratio_4_3) {
 			actTipWindow.localScale=new Vector3(0.4f,0.4f,1.0f);
 		}
 		actTipWindow.DOMoveX(0f,0.4f)

@@ -1,13 +1,14 @@
 using UnityEngine;
+using DG.Tweening;
 using Vectrosity;
 using System.Collections.Generic;
 
 /**
  * Singleton
  **/
-public class LinesManager : MonoBehaviour {
+public class WindowsManager : MonoBehaviour {
 
-    public static LinesManager Instance;
+    public static WindowsManager Instance;
 	[SerializeField]	private Transform centerHandle;
 	public Texture2D lineTex;
 
@@ -31,7 +32,7 @@ public class LinesManager : MonoBehaviour {
             Instance = this;
         }
 	}
-	public void setCenterHandlePosition (float y) {
+	public void setWindowsVerticalPosition (float y) {
 		centerHandle.transform.localPosition = new Vector3 (0, y, 1);
 	}
 
@@ -115,6 +116,12 @@ public class LinesManager : MonoBehaviour {
 
 		leftHangWindowLine.Draw3D();
 		rightHangWindowLine.Draw3D();
+	}
+
+	public void showHangingWindow(GameObject hangWindow, float startPos, float endPos) {
+		hangWindow.SetActive(true);
+		showHangingWindow(hangWindow);
+		hangWindow.transform.DOMoveY(endPos, 0.5f).SetEase(Ease.OutBounce);
 	}
 
 	public void hideHangingWindow() {
