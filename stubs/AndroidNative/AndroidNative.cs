@@ -209,7 +209,6 @@ public class AndroidInAppPurchaseManager
     public static void reset()
     {
         client = new AN_InAppClient();
-        setupFinished = retrieveFinished = productPurchased = productConsumed = null;
     }
 }
 

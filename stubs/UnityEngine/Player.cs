@@ -43,10 +43,14 @@ namespace UnityPlayer
         /// <summary>Set by Application.Quit: the run ends.</summary>
         public static bool quitRequested { get; internal set; }
 
-        /// <summary>Forgets every object, scene, prefab and timer: a fresh player.</summary>
+        /// <summary>A fresh start of the program: every object is destroyed, and scenes, prefabs, timers and the
+        /// listeners that the game gave the stand-ins are forgotten.</summary>
         public static void reset()
         {
-            foreach (GameObject go in objects.ToArray()) markDestroyed(go);
+            foreach (GameObject go in objects.ToArray())
+            {
+                if (go.tr.parentTr == null) destroyNow(go);
+            }
             objects.Clear();
             behaviours.Clear();
             coroutines.Clear();
@@ -71,6 +75,14 @@ namespace UnityPlayer
             Commands.fingerDown = false;
             Application.online = true;
             AndroidInAppPurchaseManager.reset();
+            foreach (Type t in typeof(Player).Assembly.GetTypes())
+            {
+                if (t.ContainsGenericParameters) continue;
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);
+                }
+            }
         }
 
         // ---------------------------------------------------------------- scenes and prefabs

@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using Newtonsoft.Json.Linq;
+using UnityPlayer;
+
+// Each test starts the program as a player would: a fresh player, its own save folder, typed commands.
+public abstract class GameTest : IDisposable
+{
+    protected readonly string dataDir = Path.Combine(Path.GetTempPath(), "dotbrain-test-" + Guid.NewGuid().ToString("N"));
+    readonly StringWriter output = new StringWriter();
+    readonly TextWriter console = Console.Out;
+
+    protected GameTest()
+    {
+        Directory.CreateDirectory(dataDir);
+        Environment.SetEnvironmentVariable("DOTBRAIN_DATA", dataDir);
+        Console.SetOut(output);
+    }
+
+    protected string saveFile { get { return Path.Combine(dataDir, "dotbrain_v25.es"); } }
+
+    protected void start(params string[] commands)
+    {
+        Scenes.boot();
+        run(commands);
+    }
+
+    protected void run(params string[] commands)
+    {
+        foreach (string c in commands) Commands.execute(c);
+    }
+
+    // what the program printed since the last call
+    protected string printed()
+    {
+        string text = output.ToString();
+        output.GetStringBuilder().Clear();
+        return text;
+    }
+
+    protected JToken saved(string tag)
+    {
+        return JObject.Parse(File.ReadAllText(saveFile))[tag];
+    }
+
+    protected void save(string tag, JToken value)
+    {
+        JObject data = File.Exists(saveFile) ? JObject.Parse(File.ReadAllText(saveFile)) : new JObject();
+        data[tag] = value;
+        File.WriteAllText(saveFile, data.ToString());
+    }
+
+    public void Dispose()
+    {
+        Player.reset();
+        Console.SetOut(console);
+        Directory.Delete(dataDir, true);
+    }
+}
