@@ -10,8 +10,10 @@ public static partial class Scenes
     {
         Player.reset();
         storeListing();
+        showExtras();
         Player.addScene("Intro", intro);
         Player.addScene("MainMenuHero", mainMenuHero);
+        Player.addScene("Board_Physics", boardPhysics);
         Player.loadScene("Intro");
     }
 
@@ -36,6 +38,7 @@ public static partial class Scenes
     static void intro()
     {
         Build.camera();
+        shopPrefabs();
         Build.comp<SaveManager>("SaveManager");
 
         LevelManager level = Build.comp<LevelManager>("LevelManager");

@@ -45,24 +45,35 @@ namespace UnityEngine
 
     public class SpriteMask : Renderer { }
 
-    /// <summary>A touch picks the object whose collider holds its world point (an axis-aligned box here).</summary>
+    /// <summary>A touch picks the object whose collider holds its world point.</summary>
     public class Collider2D : Behaviour
     {
-        internal Vector2 boxSize = new Vector2(1, 1);
-
-        internal bool contains(Vector3 worldPoint)
-        {
-            Vector3 c = transform.position;
-            Vector3 s = transform.lossyScale;
-            float halfW = Math.Abs(boxSize.x * s.x) / 2;
-            float halfH = Math.Abs(boxSize.y * s.y) / 2;
-            return Math.Abs(worldPoint.x - c.x) <= halfW && Math.Abs(worldPoint.y - c.y) <= halfH;
-        }
+        internal virtual bool contains(Vector3 worldPoint) { return false; }
     }
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size { get { return boxSize; } set { boxSize = value; } }
+        public Vector2 size { get; set; } = new Vector2(1, 1);
+
+        internal override bool contains(Vector3 worldPoint)
+        {
+            Vector3 c = transform.position;
+            Vector3 s = transform.lossyScale;
+            return Math.Abs(worldPoint.x - c.x) <= Math.Abs(size.x * s.x) / 2 && Math.Abs(worldPoint.y - c.y) <= Math.Abs(size.y * s.y) / 2;
+        }
+    }
+
+    public class CircleCollider2D : Collider2D
+    {
+        public float radius { get; set; } = 0.5f;
+
+        internal override bool contains(Vector3 worldPoint)
+        {
+            Vector3 c = transform.position;
+            Vector3 s = transform.lossyScale;
+            float r = radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y));
+            return Vector3.Distance(new Vector3(worldPoint.x, worldPoint.y, 0), new Vector3(c.x, c.y, 0)) <= r;
+        }
     }
 
     public enum ForceMode2D { Force, Impulse }
