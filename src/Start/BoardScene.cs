@@ -84,6 +84,19 @@ public static partial class Scenes
         return w;
     }
 
+    // the studio window prefabs, for tall and for wide screens
+    static void belvoRaPrefabs()
+    {
+        foreach (string name in new[] { "BelvoRaWindowStandard", "BelvoRaWindowRatio5_4" })
+        {
+            GameObject window = Build.obj(name);
+            window.AddComponent<BelvoRaWindowController>();
+            Build.comp<Button>("BackButton", window.transform);
+            Build.comp<Button>("LargeAreaButton", window.transform);
+            Player.addPrefab(name, window);
+        }
+    }
+
     // the shop window prefabs, one for each screen shape
     static void shopPrefabs()
     {

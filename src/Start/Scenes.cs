@@ -39,6 +39,7 @@ public static partial class Scenes
     {
         Build.camera();
         shopPrefabs();
+        belvoRaPrefabs();
         Build.comp<SaveManager>("SaveManager");
 
         LevelManager level = Build.comp<LevelManager>("LevelManager");
@@ -115,10 +116,5 @@ public static partial class Scenes
             list.Add(t);
         }
         return list;
-    }
-
-    static void mainMenuHero()
-    {
-        Build.camera();
     }
 }

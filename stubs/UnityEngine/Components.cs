@@ -29,6 +29,7 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
+        public Vector2 size { get { return base.size; } set { base.size = value; } }
         public Color color { get; set; } = Color.white;
         public Sprite sprite { get; set; }
     }

@@ -123,15 +123,15 @@ namespace UnityPlayer
         /// <summary>Builds a scene now, as the first scene of the program.</summary>
         public static void loadScene(string name)
         {
-            foreach (GameObject go in objects.ToArray())
-            {
-                if (!go.keepOnLoad && go.tr.parentTr == null) destroyNow(go);
-            }
             Action build;
             if (!scenes.TryGetValue(name, out build))
             {
                 Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
                 return;
+            }
+            foreach (GameObject go in objects.ToArray())
+            {
+                if (!go.keepOnLoad && go.tr.parentTr == null) destroyNow(go);
             }
             activeScene = name;
             built = new List<GameObject>();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using UnityPlayer;
@@ -48,6 +49,16 @@ public abstract class GameTest : IDisposable
         JObject data = File.Exists(saveFile) ? JObject.Parse(File.ReadAllText(saveFile)) : new JObject();
         data[tag] = value;
         File.WriteAllText(saveFile, data.ToString());
+    }
+
+    // a saved game where these boards are passed and the first-run tips are seen, started anew
+    protected void startWithPassed(IEnumerable<string> boards, int spins = 0)
+    {
+        save("passLevels", new JArray(boards));
+        save("spins", spins);
+        save("useBanner", false);
+        save("teacherStates", JObject.FromObject(new Teacher { MainTutorialDone = true, GamePlayTutorialDone = true, FortuneSwipeDone = true, HeroesBarSwipeDone = true, FirstHeroSwingDone = true }));
+        start("wait 8");
     }
 
     public void Dispose()
