@@ -14,6 +14,7 @@ public static partial class Scenes
         Player.addScene("Intro", intro);
         Player.addScene("MainMenuHero", mainMenuHero);
         Player.addScene("Board_Physics", boardPhysics);
+        Player.addScene("Tutorial", tutorial);
         Player.loadScene("Intro");
     }
 

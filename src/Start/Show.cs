@@ -12,6 +12,27 @@ public static partial class Scenes
         Commands.showExtras.Add(menuStates);
     }
 
+    // the dots of a board (or of the tutorial's board): place, colour and the screen point to touch
+    static IEnumerable<string> dots()
+    {
+        Camera cam = Camera.main;
+        foreach (GameObject go in Player.allObjects())
+        {
+            if (!go.activeInHierarchy) continue;
+            if (go.name == "Finger" && go.GetComponent<TutorialManager>() == null && Player.activeScene == "Tutorial")
+            {
+                Vector3 f = cam.WorldToScreenPoint(go.transform.position);
+                yield return "finger at " + (int)f.x + "," + (int)f.y;
+            }
+            Dot dot = go.GetComponent<Dot>();
+            DotTut tut = go.GetComponent<DotTut>();
+            if ((dot == null || !dot.IsAvail()) && (tut == null || !tut.IsAvail())) continue;
+            Vector3 s = cam.WorldToScreenPoint(go.transform.position);
+            string place = dot != null ? dot.getRow() + "," + dot.getCol() + " colour " + dot.getColor() : tut.getRow() + "," + tut.getCol() + " colour " + tut.getColor();
+            yield return "dot " + place + " at " + (int)s.x + "," + (int)s.y;
+        }
+    }
+
     // the heroes, boards and chests the menu shows, with their states
     static IEnumerable<string> menuStates()
     {
@@ -24,18 +45,6 @@ public static partial class Scenes
             if (board != null) yield return "board " + board.getNum() + " " + board.getState();
             Chest chest = go.GetComponent<Chest>();
             if (chest != null && chest.getId() <= LevelManager.CHESTS_QUANTITY - 1) yield return "chest " + chest.getId() + " " + chest.getState();
-        }
-    }
-
-    static IEnumerable<string> dots()
-    {
-        Camera cam = Camera.main;
-        foreach (GameObject go in Player.allObjects())
-        {
-            Dot dot = go.GetComponent<Dot>();
-            if (dot == null || !go.activeInHierarchy || !dot.IsAvail()) continue;
-            Vector3 s = cam.WorldToScreenPoint(go.transform.position);
-            yield return "dot " + dot.getRow() + "," + dot.getCol() + " colour " + dot.getColor() + " at " + (int)s.x + "," + (int)s.y;
         }
     }
 }

@@ -227,7 +227,19 @@ namespace DG.Tweening
                     tweens.Remove(t);
                     continue;
                 }
-                if (t.goTo(t.elapsed + dt))
+                bool done;
+                try
+                {
+                    done = t.goTo(t.elapsed + dt);
+                }
+                catch (Exception)
+                {
+                    // safe mode: a tween whose target or value is missing is killed
+                    t.killed = true;
+                    tweens.Remove(t);
+                    continue;
+                }
+                if (done)
                 {
                     Tween.call(t.onComplete);
                     if (!t.killed) kill(t);

@@ -30,9 +30,17 @@ public abstract class BoardGameTest : GameTest
         return Player.allObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<T>()).Where(c => c != null);
     }
 
-    protected static Dot dot(int row, int col)
+    // the dot (of a board or of the tutorial) now at this place
+    protected static Component dot(int row, int col)
     {
-        return live<Dot>().First(d => d.IsAvail() && d.getRow() == row && d.getCol() == col);
+        foreach (GameObject g in Player.allObjects().Where(g => g.activeInHierarchy))
+        {
+            Dot d = g.GetComponent<Dot>();
+            if (d != null && d.IsAvail() && d.getRow() == row && d.getCol() == col) return d;
+            DotTut t = g.GetComponent<DotTut>();
+            if (t != null && t.IsAvail() && t.getRow() == row && t.getCol() == col) return t;
+        }
+        throw new System.InvalidOperationException("no dot at " + row + "," + col);
     }
 
     protected static string screen(Component c)

@@ -24,6 +24,17 @@ public class MenuTests : BoardGameTest
     }
 
     [Fact]
+    public void NewGameShowsOnlyHeroOneAndItLeadsToTheTutorial()
+    {
+        start("wait 8");
+        Assert.Equal(new[] { 1 }, live<BrainHero>().Select(h => h.getId()));
+        Assert.Equal("Unlocked", state<BrainHero>(1));
+        run("press MenuManager.setBrainHero 1", "wait 1");
+        Assert.Equal("Tutorial", Player.activeScene);
+        Assert.Equal("af9e823f", LevelManager.Instance.getActualLevel().Id);
+    }
+
+    [Fact]
     public void WithHeroOnePassedHeroTwoShowsItsBoardsAndStartsTheFirst()
     {
         startWithPassed(boardsOf(1));

@@ -3436,7 +3436,8 @@ public class MenuManager : MonoBehaviour
 
         MusicController.Instance.playClickClip();
 
-        SceneManager.LoadScene("Tutorial");
+        LevelManager.Instance.setActualHero(LevelManager.Instance.getHeroGroupById(1));
+        setTutorial();
     }
 
     public void restorePurchases()
