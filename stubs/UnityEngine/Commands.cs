@@ -134,6 +134,8 @@ namespace UnityPlayer
                 if (!go.activeInHierarchy) continue;
                 string text = go.GetComponent<TMP_Text>() != null ? go.GetComponent<TMP_Text>().text : go.GetComponent<Text>() != null ? go.GetComponent<Text>().text : null;
                 if (!string.IsNullOrEmpty(text)) say("  " + go.name + ": " + text.Replace("\n", " "));
+                Animator animator = go.GetComponent<Animator>();
+                if (animator != null && animator.enabled) say("  [animator] " + go.name + " in state " + animator.state);
                 Collider2D col = go.GetComponent<Collider2D>();
                 if (col != null && col.enabled && cam != null)
                 {

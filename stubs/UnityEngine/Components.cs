@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        internal Vector2 size = new Vector2(1, 1);
+        internal Vector2 localSize = new Vector2(1, 1);
 
         public bool enabled { get; set; } = true;
         public Material material { get; set; } = new Material();
@@ -22,14 +22,14 @@ namespace UnityEngine
             get
             {
                 Vector3 s = transform.lossyScale;
-                return new Bounds { size = new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y), 0) };
+                return new Bounds { size = new Vector3(Math.Abs(localSize.x * s.x), Math.Abs(localSize.y * s.y), 0) };
             }
         }
     }
 
     public class SpriteRenderer : Renderer
     {
-        public Vector2 size { get { return base.size; } set { base.size = value; } }
+        public Vector2 size { get { return localSize; } set { localSize = value; } }
         public Color color { get; set; } = Color.white;
         public Sprite sprite { get; set; }
     }
@@ -162,6 +162,8 @@ namespace UnityEngine
                 if (t.Key == name + "=" + text && current != t.Value) Play(t.Value);
             }
         }
+
+        internal string state { get { return current; } }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {

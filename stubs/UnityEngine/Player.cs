@@ -37,6 +37,9 @@ namespace UnityPlayer
         internal static float fixedTime;
         internal static bool escapeDown;
 
+        /// <summary>The device clock when the program started (the device's clock then runs with simulated time).</summary>
+        public static DateTime clockAtStart { get; private set; } = DateTime.Now;
+
         /// <summary>The name of the scene that is loaded now.</summary>
         public static string activeScene { get; private set; }
 
@@ -66,6 +69,7 @@ namespace UnityPlayer
             activeScene = null;
             frame = 0;
             time = 0;
+            clockAtStart = DateTime.Now;
             fixedTime = 0;
             fixedAccumulator = 0;
             quitRequested = false;
