@@ -214,16 +214,34 @@ public class AndroidInAppPurchaseManager
 
 public enum AndroidDialogResult { RATED, REMIND, DECLINED, CLOSED }
 
+/// <summary>The native rate dialog: shown as an object with three buttons that the player presses with `click`.</summary>
 public class AndroidRateUsPopUp
 {
     public event Action<AndroidDialogResult> ActionComplete;
 
     public static AndroidRateUsPopUp Create(string title, string message, string url)
     {
-        Console.WriteLine("Rate-us pop-up: " + title + " - " + message + " (" + url + ")");
         AndroidRateUsPopUp popup = new AndroidRateUsPopUp();
-        Player.after(0, () => { if (popup.ActionComplete != null) popup.ActionComplete(AndroidDialogResult.REMIND); });
+        GameObject dialog = new GameObject("RateUsPopUp");
+        UnityEngine.Object.DontDestroyOnLoad(dialog);
+        Console.WriteLine("Rate-us pop-up: " + title + " - " + message + " (RateButton, RemindButton, DeclineButton)");
+        popup.answer(dialog, "RateButton", AndroidDialogResult.RATED, () => Application.OpenURL(url));
+        popup.answer(dialog, "RemindButton", AndroidDialogResult.REMIND, null);
+        popup.answer(dialog, "DeclineButton", AndroidDialogResult.DECLINED, null);
         return popup;
+    }
+
+    void answer(GameObject dialog, string name, AndroidDialogResult result, Action then)
+    {
+        GameObject b = new GameObject(name);
+        b.transform.SetParent(dialog.transform);
+        b.AddComponent<UnityEngine.UI.Text>().text = result.ToString();
+        b.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(() =>
+        {
+            UnityEngine.Object.Destroy(dialog);
+            if (ActionComplete != null) ActionComplete(result);
+            if (then != null) then();
+        });
     }
 }
 
@@ -232,6 +250,7 @@ public static class AndroidSocialGate
     public static void StartShareIntent(string caption, string message, Texture2D texture, string packageNamePattern)
     {
         Console.WriteLine("Share" + (string.IsNullOrEmpty(packageNamePattern) ? string.Empty : " via " + packageNamePattern) + ": " + caption + " - " + message);
+        Player.leaveApp();
     }
 }
 

@@ -35,6 +35,7 @@ namespace UnityPlayer
             string[] w = line.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             if (w.Length == 0 || w[0].StartsWith("#")) return;
             Console.WriteLine("> " + string.Join(" ", w));
+            if (w[0] == "press" || w[0] == "click" || w[0] == "tap" || w[0] == "drag" || w[0] == "swipe" || w[0] == "back") Player.returnToApp();
             try
             {
                 switch (w[0])

@@ -12,7 +12,7 @@ namespace UnityEngine
         public static float time { get { return Player.time; } }
         public static float deltaTime { get { return Player.FrameTime; } }
         public static float fixedTime { get { return Player.fixedTime; } }
-        public static float realtimeSinceStartup { get { return Player.time; } }
+        public static float realtimeSinceStartup { get { return Player.realTime; } }
     }
 
     public static class Screen
@@ -44,7 +44,11 @@ namespace UnityEngine
             }
         }
 
-        public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
+        public static void OpenURL(string url)
+        {
+            Console.WriteLine("OpenURL: " + url);
+            Player.leaveApp();
+        }
         public static void Quit() { Console.WriteLine("Application.Quit"); Player.quitRequested = true; }
     }
 

@@ -34,6 +34,8 @@ namespace UnityPlayer
 
         internal static int frame;
         internal static float time;
+        internal static float realTime;
+        internal static bool away;
         internal static float fixedTime;
         internal static bool escapeDown;
 
@@ -69,6 +71,8 @@ namespace UnityPlayer
             activeScene = null;
             frame = 0;
             time = 0;
+            realTime = 0;
+            away = false;
             clockAtStart = DateTime.Now;
             fixedTime = 0;
             fixedAccumulator = 0;
@@ -158,6 +162,8 @@ namespace UnityPlayer
         /// <summary>Runs one frame; the action, if given, runs where a touch or a button would (before the Updates).</summary>
         public static void runFrame(Action during = null)
         {
+            realTime += FrameTime;
+            if (away) return;
             frame++;
             time += FrameTime;
             fixedAccumulator += FrameTime;
@@ -187,6 +193,24 @@ namespace UnityPlayer
         {
             int frames = (int)Math.Round(seconds / FrameTime);
             for (int i = 0; i < frames && !quitRequested; i++) runFrame();
+        }
+
+        /// <summary>Another app comes to the front (a link or a share opens): the game pauses, only real time runs on.</summary>
+        internal static void leaveApp()
+        {
+            if (away) return;
+            forBehaviours(b => b.awoken, "OnApplicationPause", true);
+            away = true;
+            Console.WriteLine("(the game goes to the background)");
+        }
+
+        /// <summary>The player touches the game again: it comes back to the front.</summary>
+        internal static void returnToApp()
+        {
+            if (!away) return;
+            away = false;
+            Console.WriteLine("(the game is back in front)");
+            forBehaviours(b => b.awoken, "OnApplicationPause", false);
         }
 
         /// <summary>What the player does when the program ends: OnApplicationPause(true) to every live behaviour.</summary>

@@ -1,0 +1,106 @@
+using System.Linq;
+using UnityEngine;
+using UnityPlayer;
+using Xunit;
+
+public class MenuWindowTests : BoardGameTest
+{
+    void startInMenu()
+    {
+        start("wait 1");
+        startWithPassed(LevelManager.Instance.getHeroGroupById(1).getBoards());
+    }
+
+    static AudioSource bgMusic
+    {
+        get { return MusicController.Instance.GetComponentsInChildren<AudioSource>().First(a => a.clip != null && a.clip.name == "bgMusicClip"); }
+    }
+
+    [Fact]
+    public void OptionsTogglesStopTheMusicAreSavedAndComeBackOnTheNextStart()
+    {
+        startInMenu();
+        Assert.True(bgMusic.isPlaying);
+        run("press MenuManager.openOptionsWindow", "wait 1");
+        Assert.NotNull(active("OptionsWindow"));
+        run("press MenuManager.toggleMusicButton");
+        Assert.False(bgMusic.isPlaying);
+        run("press MenuManager.toggleMusicButton");
+        Assert.True(bgMusic.isPlaying);
+        run("press MenuManager.toggleEffectsButton", "press MenuManager.toggleDaltoButton");
+        printed();
+        run("press MenuManager.loginPlayGames", "wait 1");
+        Assert.Contains("Google Play: sign-in asked", printed());
+
+        start("wait 8");
+        Assert.False(LevelManager.Instance.soundEffectsOn());
+        Assert.True(LevelManager.Instance.daltoOn());
+        Assert.True(LevelManager.Instance.musicOn());
+    }
+
+    [Fact]
+    public void TheBackKeyOpensAndClosesTheExitWindowAndExitGameEndsTheProgram()
+    {
+        startInMenu();
+        run("back", "wait 1");
+        Assert.NotNull(active("ExitWindow"));
+        run("back", "wait 1");
+        Assert.Null(active("ExitWindow"));
+        run("back", "wait 1", "press MenuManager.closeExitWindow");
+        Assert.Null(active("ExitWindow"));
+
+        run("press MenuManager.exitGame");
+        Assert.True(Player.quitRequested);
+    }
+
+    [Fact]
+    public void PassingARateUsBoardShowsThePopUpOnTheNextMenuAndSavesTheAnswer()
+    {
+        start("wait 8");
+        LevelManager.Instance.setActualHero(LevelManager.Instance.getHeroGroupById(3));
+        LevelManager.Instance.getTeacherStates().GamePlayTutorialDone = true;
+        LevelManager.Instance.setGamePlayBanner(false);
+        LevelManager.Instance.setBoardFromActHeroOrChestGroup(3);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Board_Physics");
+        run("wait 1");
+        Assert.Equal("e86050d6", LevelManager.Instance.getActualLevel().Id);
+        foreach (Move move in solution()) drag(move.moveDots);
+        run("wait 14");
+        Assert.Contains("Rate-us pop-up", printed());
+        run("click DeclineButton");
+        Assert.True((bool)saved("rate"));
+    }
+
+    [Fact]
+    public void SocialActionsPayFiftyCoinsOnceAfterTheTimeAwayTheyAskFor()
+    {
+        startInMenu();
+        run("press MenuManager.openFacebookForLikeUs", "wait 10", "press MenuManager.refreshCoinsQuantityLabels", "wait 5");
+        Assert.Contains("OpenURL: https://www.facebook.com/", printed());
+        Assert.Equal(250, (int)saved("coins"));
+        Assert.True((bool)saved("socialShares")["FacebookLike"]);
+
+        run("press MenuManager.openFacebookForLikeUs", "wait 10", "press MenuManager.refreshCoinsQuantityLabels", "wait 5");
+        Assert.Equal(250, (int)saved("coins"));
+
+        run("press MenuManager.shareTweeter", "wait 2", "press MenuManager.refreshCoinsQuantityLabels", "wait 5");
+        Assert.Equal(250, (int)saved("coins"));
+        run("press MenuManager.shareTweeter", "wait 10", "press MenuManager.refreshCoinsQuantityLabels", "wait 5");
+        Assert.Equal(300, (int)saved("coins"));
+
+        run("press MenuManager.openTwitterPage");
+        Assert.Contains("OpenURL: https://twitter.com/ExampleStudio", printed());
+    }
+
+    [Fact]
+    public void TheStudioWindowOpensAndItsButtonsCloseIt()
+    {
+        startInMenu();
+        run("press MenuManager.openBelvoRaWindow", "wait 1");
+        Assert.NotNull(live<BelvoRaWindowController>().FirstOrDefault());
+        run("click BackButton", "wait 1");
+        Assert.Null(live<BelvoRaWindowController>().FirstOrDefault());
+        run("press MenuManager.openBelvoRaWindow", "wait 1", "click LargeAreaButton", "wait 1");
+        Assert.Null(live<BelvoRaWindowController>().FirstOrDefault());
+    }
+}
