@@ -155,7 +155,7 @@ public class AN_InAppClient
 
     public void Purchase(string SKU)
     {
-        bool paid = paidSku == SKU && Inventory.products.ContainsKey(SKU);
+        bool paid = paidSku == SKU;
         paidSku = null;
         Console.WriteLine("Google Play billing: purchase " + SKU + (paid ? ": paid" : ": not paid"));
         BillingResult result = new BillingResult { isSuccess = false, message = "Payment not completed" };

@@ -119,11 +119,6 @@ public class AdManager : MonoBehaviour {
                 UIManager.Instance.showNoVideoMsg();
                 failedAd();
             }
-
-            if (!userHasSeenVideo) {
-                UIManager.Instance.showNoVideoMsg();
-                failedAd();
-            }
         }
     }
     #endregion

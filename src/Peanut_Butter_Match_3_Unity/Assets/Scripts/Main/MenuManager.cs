@@ -4135,7 +4135,7 @@ public class MenuManager : MonoBehaviour
         {
             shopWindow = Instantiate(Resources.Load("ShopWindowRatio5_4")) as GameObject;
         }
-        else if (actRatioType == RatioType.Ratio_16_9)
+        else if (actRatioType == RatioType.Ratio_18_5_9)
         {
             shopWindow = Instantiate(Resources.Load("ShopWindowRatio18_5_9")) as GameObject;
         }
