@@ -15,6 +15,8 @@ public static partial class Scenes
         Player.addScene("MainMenuHero", mainMenuHero);
         Player.addScene("Board_Physics", boardPhysics);
         Player.addScene("Tutorial", tutorial);
+        Player.addScene("Achievs", achievs);
+        Player.addScene("Themes", themesScene);
         Player.loadScene("Intro");
     }
 

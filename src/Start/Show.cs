@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityPlayer;
 
@@ -10,6 +11,22 @@ public static partial class Scenes
         Commands.showExtras.Clear();
         Commands.showExtras.Add(dots);
         Commands.showExtras.Add(menuStates);
+        Commands.showExtras.Add(centredTheme);
+    }
+
+    // the theme whose slot is at the centre of the themes carousel, and the panel shown for it
+    static IEnumerable<string> centredTheme()
+    {
+        GameObject carousel = GameObject.Find("CarouselContainer");
+        if (carousel == null) yield break;
+        List<Transform> slots = carousel.GetComponentsInChildren<Transform>().Where(t => t.parent == carousel.transform).ToList();
+        Transform centred = slots.OrderBy(t => System.Math.Abs(t.position.x)).First();
+        Theme theme = ThemeManager.Instance.getThemeByIndex(slots.IndexOf(centred));
+        yield return "centred theme " + theme.getName() + (theme.isThemeUnlocked() ? " unlocked" : " locked") + (ThemeManager.Instance.getActualTheme() == theme ? ", chosen" : string.Empty);
+        foreach (string panel in new[] { "SetThemePanel", "CoinsCashPanel", "CoinsOnlyPanel", "PivotyPanel" })
+        {
+            if (GameObject.Find(panel) != null) yield return "panel " + panel;
+        }
     }
 
     // the dots of a board (or of the tutorial's board): place, colour and the screen point to touch

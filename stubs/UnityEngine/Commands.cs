@@ -111,6 +111,7 @@ namespace UnityPlayer
             fingerDown = true;
             fingerPos = points[0];
             Player.runFrame();
+            Player.runFrame();
             for (int i = 1; i < points.Length; i++)
             {
                 for (int f = 1; f <= framesPerSegment; f++)

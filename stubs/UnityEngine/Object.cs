@@ -116,9 +116,11 @@ namespace UnityEngine
             return all.Length > 0 ? all[0] : default(T);
         }
 
+        // an object switched off itself is left out (with its children); one that is off only because an ancestor
+        // is off is searched, as the game's carousel relies on when it fills its slots under a hidden container
         static void collect<T>(GameObject go, bool includeInactive, List<T> found)
         {
-            if (go.isDestroyed || (!includeInactive && !go.activeInHierarchy)) return;
+            if (go.isDestroyed || (!includeInactive && !go.activeFlag)) return;
             foreach (Component c in go.components)
             {
                 if (c is T && !c.isDestroyed) found.Add((T)(object)c);

@@ -103,4 +103,17 @@ public class MenuWindowTests : BoardGameTest
         run("press MenuManager.openBelvoRaWindow", "wait 1", "click LargeAreaButton", "wait 1");
         Assert.Null(live<BelvoRaWindowController>().FirstOrDefault());
     }
+
+    [Fact]
+    public void TheMenuOpensTheAchievementsTheThemesAndTheTutorial()
+    {
+        startInMenu();
+        run("press MenuManager.openAchievementsWindow", "wait 1");
+        Assert.Equal("Achievs", Player.activeScene);
+        run("press AchievsMan.backToMenu", "wait 1", "press MenuManager.openThemesWindow", "wait 1");
+        Assert.Equal("Themes", Player.activeScene);
+        run("press ThemesChooser.backToMenu", "wait 1", "press MenuManager.openTutorialWindow", "wait 1");
+        Assert.Equal("Tutorial", Player.activeScene);
+        Assert.Equal("af9e823f", LevelManager.Instance.getActualLevel().Id);
+    }
 }

@@ -57,7 +57,7 @@ public class ShopTests : BoardGameTest
     }
 
     [Fact]
-    public void AVideoPaysFiftyCoinsInTheMenuAndOnABoardButNotOffline()
+    public void AVideoPaysFiftyCoinsInTheMenuOnABoardAndInTheThemesButNotOffline()
     {
         startInMenu();
         run("press MenuManager.openShopWindow", "wait 1", "press ShopWindowController.showAdForCoins", "wait 5");
@@ -67,9 +67,13 @@ public class ShopTests : BoardGameTest
         run("press PlayManagerPhysics.openShopWindow", "wait 1", "press ShopWindowController.showAdForCoins", "wait 5");
         Assert.Equal(300, (int)saved("coins"));
 
+        run("press PlayManagerPhysics.backToMenu", "wait 1", "press MenuManager.openThemesWindow", "wait 1");
+        run("press ThemesChooser.openShopWindow", "wait 1", "press ShopWindowController.showAdForCoins", "wait 5");
+        Assert.Equal(350, (int)saved("coins"));
+
         run("offline", "press ShopWindowController.showAdForCoins", "wait 1", "show");
         Assert.Contains("Can't show a video offline", printed());
-        Assert.Equal(300, (int)saved("coins"));
+        Assert.Equal(350, (int)saved("coins"));
     }
 
     [Fact]
