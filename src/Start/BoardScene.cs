@@ -11,23 +11,30 @@ public static partial class Scenes
     // "Board_Physics": one board of a hero or a chest
     static void boardPhysics()
     {
-        Build.camera();
-        Build.comp<WindowsManager>("WindowsManager");
-        GameObject canvas = Build.obj("Canvas");
-
-        PlayManagerPhysics play = Build.comp<PlayManagerPhysics>("PlayManagerPhysics");
-        Build.set(play, "gamePlayCanvas", canvasGroup("GamePlayCanvas", canvas.transform, true));
-        Build.set(play, "completeBoardCanvas", canvasGroup("CompleteBoardCanvas", canvas.transform, false));
+        GameObject canvas;
+        PlayManagerPhysics play = boardScene<PlayManagerPhysics, Dot>("Dot", out canvas);
         Build.set(play, "adCoinsCanvas", canvasGroup("AdCoinsCanvas", canvas.transform, false));
         Build.set(play, "lowerPanel", inactive(Build.obj("LowerPanel", canvas.transform)));
         Build.set(play, "lowerPanelChest", inactive(Build.obj("LowerPanelChest", canvas.transform)));
         Build.set(play, "noMoveWindow", inactive(Build.obj("NoMoveWindow", canvas.transform)));
         Build.set(play, "howToWindow", inactive(Build.obj("HowToWindow", canvas.transform)).transform);
-        Build.set(play, "boardContainer", Build.obj("BoardContainer").transform);
         Build.set(play, "exitWindow", hangWindow("ExitWindow"));
         Build.set(play, "optionsWindow", hangWindow("OptionsWindow"));
-        Build.set(play, "daltoSprites", Build.assets<Sprite>("dalto", 10));
-        boardPrefabs<Dot>(play, "Dot");
+    }
+
+    // what a board scene and the tutorial share: camera, windows, canvases, the board and its prefabs
+    static T boardScene<T, TDot>(string dotTag, out GameObject canvas) where T : MonoBehaviour where TDot : Component
+    {
+        Build.camera();
+        Build.comp<WindowsManager>("WindowsManager");
+        canvas = Build.obj("Canvas");
+        T manager = Build.comp<T>(typeof(T).Name);
+        Build.set(manager, "gamePlayCanvas", canvasGroup("GamePlayCanvas", canvas.transform, true));
+        Build.set(manager, "completeBoardCanvas", canvasGroup("CompleteBoardCanvas", canvas.transform, false));
+        Build.set(manager, "boardContainer", Build.obj("BoardContainer").transform);
+        Build.set(manager, "daltoSprites", Build.assets<Sprite>("dalto", 10));
+        boardPrefabs<TDot>(manager, dotTag);
+        return manager;
     }
 
     // the prefabs a board is made of: dots, holes, links and their particle effects

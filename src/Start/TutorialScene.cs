@@ -6,15 +6,11 @@ public static partial class Scenes
     // "Tutorial": hero 1's board, played move by move with tips and a finger showing the way
     static void tutorial()
     {
-        Build.camera();
-        Build.comp<WindowsManager>("WindowsManager");
-        GameObject canvas = Build.obj("Canvas");
-
-        TutorialManager tut = Build.comp<TutorialManager>("TutorialManager");
-        Build.set(tut, "gamePlayCanvas", canvasGroup("GamePlayCanvas", canvas.transform, true));
-        Build.set(tut, "completeBoardCanvas", canvasGroup("CompleteBoardCanvas", canvas.transform, false));
-        Build.set(tut, "remainMovesAnimator", Build.animator("RemainMovesAnimator", canvas.transform, "Idle", 1f));
-        ((Animator)Build.get(tut, "remainMovesAnimator")).defineState("RemainMoves", 1.5f);
+        GameObject canvas;
+        TutorialManager tut = boardScene<TutorialManager, DotTut>("DotTut", out canvas);
+        Animator remainMoves = Build.animator("RemainMovesAnimator", canvas.transform, "Idle", 1f);
+        remainMoves.defineState("RemainMoves", 1.5f);
+        Build.set(tut, "remainMovesAnimator", remainMoves);
         Transform[] tips = new Transform[5];
         string[] tipTexts = { "Join dots of one colour", "Drag along the finger", "The dots above fall down", "Your moves are limited", "Clear the board!" };
         for (int i = 0; i < tips.Length; i++)
@@ -25,10 +21,7 @@ public static partial class Scenes
         Build.set(tut, "tipsWindows", tips);
         Build.set(tut, "finger", inactive(Build.obj("Finger")).transform);
         Build.set(tut, "trailObj", Build.comp<TrailRenderer>("FingerTrail").gameObject);
-        Build.set(tut, "boardContainer", Build.obj("BoardContainer").transform);
         Build.set(tut, "pauseWindow", hangWindow("PauseWindow"));
         Build.set(tut, "getCoinsWindow", hangWindow("GetCoinsWindow"));
-        Build.set(tut, "daltoSprites", Build.assets<Sprite>("dalto", 10));
-        boardPrefabs<DotTut>(tut, "DotTut");
     }
 }

@@ -26,7 +26,7 @@ namespace UnityEngine
     public static class Application
     {
         /// <summary>Set by the typed commands offline/online.</summary>
-        public static bool online = true;
+        internal static bool online = true;
 
         public static int targetFrameRate { get; set; }
 
@@ -70,7 +70,7 @@ namespace UnityEngine
     public static class LayerMask
     {
         /// <summary>The project's layer names (the tag manager of the project settings).</summary>
-        public static string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "HangWindow" };
+        internal static string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "HangWindow" };
 
         public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : string.Empty; }
     }

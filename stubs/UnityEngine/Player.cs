@@ -15,7 +15,7 @@ namespace UnityPlayer
 {
     public static class Player
     {
-        public const float FrameTime = 1f / 60f;
+        internal const float FrameTime = 1f / 60f;
         const float FixedStep = 0.02f;
 
         static List<GameObject> objects = new List<GameObject>();
@@ -160,7 +160,7 @@ namespace UnityPlayer
         // ---------------------------------------------------------------- the frame
 
         /// <summary>Runs one frame; the action, if given, runs where a touch or a button would (before the Updates).</summary>
-        public static void runFrame(Action during = null)
+        internal static void runFrame(Action during = null)
         {
             realTime += FrameTime;
             if (away) return;
@@ -189,7 +189,7 @@ namespace UnityPlayer
         }
 
         /// <summary>Runs frames for the given simulated seconds.</summary>
-        public static void runSeconds(float seconds)
+        internal static void runSeconds(float seconds)
         {
             int frames = (int)Math.Round(seconds / FrameTime);
             for (int i = 0; i < frames && !quitRequested; i++) runFrame();
@@ -267,7 +267,7 @@ namespace UnityPlayer
         // ---------------------------------------------------------------- messages
 
         /// <summary>Calls a message by name at any access level, as Unity does; an exception is logged as Unity logs it.</summary>
-        public static object send(Component target, string message, params object[] args)
+        internal static object send(Component target, string message, params object[] args)
         {
             MethodInfo m = findMessage(target.GetType(), message, args.Length);
             if (m == null) return null;
@@ -283,7 +283,7 @@ namespace UnityPlayer
         }
 
         /// <summary>Sends a message to every behaviour of the object that has it.</summary>
-        public static void sendMessage(GameObject go, string message, params object[] args)
+        internal static void sendMessage(GameObject go, string message, params object[] args)
         {
             foreach (Component c in go.components.ToArray())
             {
@@ -313,7 +313,7 @@ namespace UnityPlayer
         }
 
         /// <summary>Prints an exception as the Unity console shows it, and the frame goes on.</summary>
-        public static void logException(Exception e)
+        internal static void logException(Exception e)
         {
             while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
             string[] lines = (e.StackTrace ?? string.Empty).Split('\n')
@@ -528,7 +528,7 @@ namespace UnityPlayer
         public static IEnumerable<GameObject> allObjects() { return objects.ToArray(); }
 
         /// <summary>The active component of a type whose name is given (what a scene's button is wired to).</summary>
-        public static Component findActive(string typeName)
+        internal static Component findActive(string typeName)
         {
             return behaviours.FirstOrDefault(c => c.GetType().Name == typeName && !c.isDestroyed && c.go.activeInHierarchy
                 && (!(c is Behaviour) || ((Behaviour)c).enabled));
@@ -649,7 +649,7 @@ namespace UnityPlayer
         }
 
         /// <summary>Hands a blank placeholder to every null serialized engine reference of the game's behaviours in the tree.</summary>
-        public static void fillPlaceholders(GameObject root)
+        internal static void fillPlaceholders(GameObject root)
         {
             List<GameObject> tree = new List<GameObject>();
             forTree(root, tree.Add);
