@@ -62,8 +62,6 @@ namespace UnityEngine
         internal bool keepOnLoad;
         string tagName = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
