@@ -171,23 +171,20 @@ namespace DG.Tweening
 
         public static int Kill(object targetOrId, bool complete = false)
         {
-            int count = 0;
-            foreach (Tween t in tweens.ToArray())
-            {
-                if (t.killed || !(Equals(t.id, targetOrId) || ReferenceEquals(t.target, targetOrId))) continue;
-                if (complete && t.loops >= 0) finish(t);
-                kill(t);
-                count++;
-            }
-            return count;
+            return killWhere(t => Equals(t.id, targetOrId) || ReferenceEquals(t.target, targetOrId), complete);
         }
 
         public static int KillAll(bool complete = false)
         {
+            return killWhere(t => true, complete);
+        }
+
+        static int killWhere(Func<Tween, bool> match, bool complete)
+        {
             int count = 0;
             foreach (Tween t in tweens.ToArray())
             {
-                if (t.killed) continue;
+                if (t.killed || !match(t)) continue;
                 if (complete && t.loops >= 0) finish(t);
                 kill(t);
                 count++;
@@ -223,8 +220,7 @@ namespace DG.Tweening
                 if (t.killed || t.nested) continue;
                 if (t.targetLost || (t is Sequence && anyTargetLost((Sequence)t)))
                 {
-                    t.killed = true;
-                    tweens.Remove(t);
+                    drop(t);
                     continue;
                 }
                 bool done;
@@ -234,9 +230,7 @@ namespace DG.Tweening
                 }
                 catch (Exception)
                 {
-                    // safe mode: a tween whose target or value is missing is killed
-                    t.killed = true;
-                    tweens.Remove(t);
+                    drop(t);
                     continue;
                 }
                 if (done)
@@ -245,6 +239,13 @@ namespace DG.Tweening
                     if (!t.killed) kill(t);
                 }
             }
+        }
+
+        // safe mode: a tween whose target or value is missing is killed without its callbacks
+        static void drop(Tween t)
+        {
+            t.killed = true;
+            tweens.Remove(t);
         }
 
         static bool anyTargetLost(Sequence s)

@@ -174,7 +174,7 @@ namespace UnityEngine
                 position = worldPos;
                 eulerAngles = worldEuler;
             }
-            Player.hierarchyChanged(go, wasActive);
+            Player.activityChanged(go, wasActive);
         }
 
         public Vector3 localPosition { get { return localPos; } set { localPos = value; } }

@@ -21,7 +21,6 @@ namespace UnityPlayer
         static List<GameObject> objects = new List<GameObject>();
         static List<Component> behaviours = new List<Component>();
         static List<Coroutine> coroutines = new List<Coroutine>();
-        static List<KeyValuePair<float, KeyValuePair<MonoBehaviour, string>>> invokes = new List<KeyValuePair<float, KeyValuePair<MonoBehaviour, string>>>();
         static List<Object> toDestroy = new List<Object>();
         static List<GameObject> built;
         static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
@@ -59,7 +58,6 @@ namespace UnityPlayer
             objects.Clear();
             behaviours.Clear();
             coroutines.Clear();
-            invokes.Clear();
             toDestroy.Clear();
             timers.Clear();
             scenes.Clear();
@@ -146,7 +144,7 @@ namespace UnityPlayer
             build();
             List<GameObject> created = built;
             built = null;
-            foreach (GameObject go in created.ToArray()) fillPlaceholders(go);
+            foreach (GameObject go in created) fillComponents(go);
             foreach (GameObject go in created)
             {
                 if (go.activeInHierarchy) awaken(go, false);
@@ -179,7 +177,7 @@ namespace UnityPlayer
             if (during != null) guard(during);
             forBehaviours(b => b.started, "Update");
             resumeCoroutines(false);
-            runInvokes();
+            runTimers();
             DG.Tweening.DOTween.update(FrameTime);
             foreach (Animator a in behaviours.OfType<Animator>().ToArray()) a.tick(FrameTime);
             forBehaviours(b => b.started, "LateUpdate");
@@ -374,29 +372,32 @@ namespace UnityPlayer
                 b.awoken = true;
                 send(b, "Awake");
             }
-            if (b.enabled && !b.onEnableCalled && !b.isDestroyed && b.go.activeInHierarchy)
-            {
-                b.onEnableCalled = true;
-                send(b, "OnEnable");
-            }
+            if (!b.isDestroyed && b.go.activeInHierarchy) enable(b);
+        }
+
+        static void enable(MonoBehaviour b)
+        {
+            if (!b.enabled || b.onEnableCalled) return;
+            b.onEnableCalled = true;
+            send(b, "OnEnable");
+        }
+
+        static void disable(MonoBehaviour b)
+        {
+            if (!b.onEnableCalled) return;
+            b.onEnableCalled = false;
+            send(b, "OnDisable");
         }
 
         static void sleep(GameObject go)
         {
             foreach (Component c in go.components.ToArray())
             {
+                if (c is Animator) ((Animator)c).rewind();
                 MonoBehaviour b = c as MonoBehaviour;
                 if (b == null) continue;
-                if (b.onEnableCalled)
-                {
-                    b.onEnableCalled = false;
-                    send(b, "OnDisable");
-                }
+                disable(b);
                 stopAllCoroutines(b);
-            }
-            foreach (Component c in go.components)
-            {
-                if (c is Animator) ((Animator)c).rewind();
             }
             foreach (Transform child in go.tr.children.ToArray())
             {
@@ -412,9 +413,7 @@ namespace UnityPlayer
             activityChanged(go, was);
         }
 
-        internal static void hierarchyChanged(GameObject go, bool wasActive) { activityChanged(go, wasActive); }
-
-        static void activityChanged(GameObject go, bool was)
+        internal static void activityChanged(GameObject go, bool was)
         {
             if (go.asset || built != null) return;
             bool now = go.activeInHierarchy;
@@ -431,16 +430,8 @@ namespace UnityPlayer
                 return;
             }
             if (!m.awoken || m.isDestroyed || !m.go.activeInHierarchy) return;
-            if (m.enabled && !m.onEnableCalled)
-            {
-                m.onEnableCalled = true;
-                send(m, "OnEnable");
-            }
-            else if (!m.enabled && m.onEnableCalled)
-            {
-                m.onEnableCalled = false;
-                send(m, "OnDisable");
-            }
+            if (m.enabled) enable(m);
+            else disable(m);
         }
 
         internal static void destroy(Object obj)
@@ -477,11 +468,7 @@ namespace UnityPlayer
             MonoBehaviour b = comp as MonoBehaviour;
             if (b != null)
             {
-                if (b.onEnableCalled)
-                {
-                    b.onEnableCalled = false;
-                    send(b, "OnDisable");
-                }
+                disable(b);
                 stopAllCoroutines(b);
                 if (b.awoken) send(b, "OnDestroy");
             }
@@ -651,14 +638,14 @@ namespace UnityPlayer
         /// <summary>Hands a blank placeholder to every null serialized engine reference of the game's behaviours in the tree.</summary>
         internal static void fillPlaceholders(GameObject root)
         {
-            List<GameObject> tree = new List<GameObject>();
-            forTree(root, tree.Add);
-            foreach (GameObject g in tree)
+            forTree(root, fillComponents);
+        }
+
+        static void fillComponents(GameObject g)
+        {
+            foreach (Component c in g.components.ToArray())
             {
-                foreach (Component c in g.components.ToArray())
-                {
-                    if (!isEngineType(c.GetType())) fillObject(c, (Component)c, new HashSet<object>());
-                }
+                if (!isEngineType(c.GetType())) fillObject(c, c, new HashSet<object>());
             }
         }
 
@@ -812,22 +799,16 @@ namespace UnityPlayer
 
         internal static void invoke(MonoBehaviour owner, string method, float delay)
         {
-            invokes.Add(new KeyValuePair<float, KeyValuePair<MonoBehaviour, string>>(time + delay, new KeyValuePair<MonoBehaviour, string>(owner, method)));
+            after(delay, () => { if (!owner.isDestroyed) send(owner, method); });
         }
 
-        static void runInvokes()
+        static void runTimers()
         {
             foreach (var timer in timers.ToArray())
             {
                 if (timer.Key > time + 1e-5f) continue;
                 timers.Remove(timer);
                 guard(timer.Value);
-            }
-            foreach (var inv in invokes.ToArray())
-            {
-                if (inv.Key > time + 1e-5f) continue;
-                invokes.Remove(inv);
-                if (!inv.Value.Key.isDestroyed) send(inv.Value.Key, inv.Value.Value);
             }
         }
     }
