@@ -28,12 +28,6 @@ public class FortuneTests : BoardGameTest
         throw new InvalidOperationException("the wheel never stopped");
     }
 
-    void startWithSpins(int spins)
-    {
-        start("wait 1");
-        startWithPassed(LevelManager.Instance.getHeroGroupById(1).getBoards(), spins);
-    }
-
     [Fact]
     public void FirstSpinOfANewGameLandsOnAForcedFieldAndPaysIt()
     {
@@ -49,7 +43,7 @@ public class FortuneTests : BoardGameTest
     [Fact]
     public void EachFieldPaysItsOwnPrize()
     {
-        startWithSpins(3);
+        startPastTutorial(3);
         run("press MenuManager.runFortuneWheel", "wait 1", "press MenuManager.setNextWheelIdx 3");
         Assert.Equal(3, spin());
         run("wait 12");
@@ -73,7 +67,7 @@ public class FortuneTests : BoardGameTest
     [Fact]
     public void ShortOrUpwardSwipesDoNotSpin()
     {
-        startWithSpins(1);
+        startPastTutorial(1);
         float angle = wheel.wheelTransform.localRotation.eulerAngles.z;
         run("swipe 540 700 540 1400 0.3", "swipe 540 1000 540 800 0.3", "wait 3");
         Assert.Equal(angle, wheel.wheelTransform.localRotation.eulerAngles.z);
@@ -83,9 +77,7 @@ public class FortuneTests : BoardGameTest
     [Fact]
     public void WithoutSpinsTheLockedWheelCountsDownToTheNextSpin()
     {
-        start("wait 1");
-        save("nextSpinTime", DateTime.Now.AddSeconds(70));
-        startWithPassed(LevelManager.Instance.getHeroGroupById(1).getBoards(), 0);
+        startPastTutorial(0, new JObject { ["nextSpinTime"] = DateTime.Now.AddSeconds(70) });
         run("press MenuManager.runFortuneWheel", "wait 1", "show");
         Assert.NotNull(active("LockedWheelWindow"));
         string shown = printed();
@@ -100,9 +92,7 @@ public class FortuneTests : BoardGameTest
     [Fact]
     public void APassedSpinTimeGivesASpinOnTheNextStart()
     {
-        start("wait 1");
-        save("nextSpinTime", DateTime.Now.AddMinutes(-1));
-        startWithPassed(LevelManager.Instance.getHeroGroupById(1).getBoards(), 0);
+        startPastTutorial(0, new JObject { ["nextSpinTime"] = DateTime.Now.AddMinutes(-1) });
         run("wait 4");
         Assert.Equal(1, (int)saved("spins"));
     }
@@ -110,9 +100,7 @@ public class FortuneTests : BoardGameTest
     [Fact]
     public void WhileTheBoostLastsBoardAwardsAreDoubledAndTheLabelCountsDown()
     {
-        start("wait 1");
-        save("endBoostTime", DateTime.Now.AddSeconds(40));
-        startWithPassed(LevelManager.Instance.getHeroGroupById(1).getBoards());
+        startPastTutorial(0, new JObject { ["endBoostTime"] = DateTime.Now.AddSeconds(40) });
         run("wait 1");
         Assert.NotNull(active("CoinsBoostPanel"));
         Assert.StartsWith("00:3", text("coinsBoostClockLabel"));
@@ -130,7 +118,7 @@ public class FortuneTests : BoardGameTest
     [Fact]
     public void DrawRulesSkipABoostWhileOneIsActiveAndTheSmallPrizesAfterAnAd()
     {
-        startWithSpins(1);
+        startPastTutorial(1);
         MethodInfo draw = typeof(FortuneManager).GetMethod("chooseRandomValue", BindingFlags.NonPublic | BindingFlags.Instance);
         LevelManager.Instance.setCoinsBoost();
         Assert.DoesNotContain(Enumerable.Range(0, 400).Select(_ => (int)draw.Invoke(wheel, null)), i => fields[i].getFieldType() == WheelFieldType.COINS_BOOST);

@@ -61,6 +61,17 @@ public abstract class GameTest : IDisposable
         start("wait 8");
     }
 
+    // a saved game past the tutorial (hero 1's board passed), with these values saved too, started anew
+    protected void startPastTutorial(int spins = 0, JObject values = null)
+    {
+        start("wait 1");
+        if (values != null)
+        {
+            foreach (JProperty p in values.Properties()) save(p.Name, p.Value);
+        }
+        startWithPassed(LevelManager.Instance.getHeroGroupById(1).getBoards(), spins);
+    }
+
     public void Dispose()
     {
         Player.reset();

@@ -5,12 +5,6 @@ using Xunit;
 
 public class MenuWindowTests : BoardGameTest
 {
-    void startInMenu()
-    {
-        start("wait 1");
-        startWithPassed(LevelManager.Instance.getHeroGroupById(1).getBoards());
-    }
-
     static AudioSource bgMusic
     {
         get { return MusicController.Instance.GetComponentsInChildren<AudioSource>().First(a => a.clip != null && a.clip.name == "bgMusicClip"); }
@@ -19,7 +13,7 @@ public class MenuWindowTests : BoardGameTest
     [Fact]
     public void OptionsTogglesStopTheMusicAreSavedAndComeBackOnTheNextStart()
     {
-        startInMenu();
+        startPastTutorial();
         Assert.True(bgMusic.isPlaying);
         run("press MenuManager.openOptionsWindow", "wait 1");
         Assert.NotNull(active("OptionsWindow"));
@@ -41,7 +35,7 @@ public class MenuWindowTests : BoardGameTest
     [Fact]
     public void TheBackKeyOpensAndClosesTheExitWindowAndExitGameEndsTheProgram()
     {
-        startInMenu();
+        startPastTutorial();
         run("back", "wait 1");
         Assert.NotNull(active("ExitWindow"));
         run("back", "wait 1");
@@ -56,13 +50,7 @@ public class MenuWindowTests : BoardGameTest
     [Fact]
     public void PassingARateUsBoardShowsThePopUpOnTheNextMenuAndSavesTheAnswer()
     {
-        start("wait 8");
-        LevelManager.Instance.setActualHero(LevelManager.Instance.getHeroGroupById(3));
-        LevelManager.Instance.getTeacherStates().GamePlayTutorialDone = true;
-        LevelManager.Instance.setGamePlayBanner(false);
-        LevelManager.Instance.setBoardFromActHeroOrChestGroup(3);
-        UnityEngine.SceneManagement.SceneManager.LoadScene("Board_Physics");
-        run("wait 1");
+        openBoard(3, 3);
         Assert.Equal("e86050d6", LevelManager.Instance.getActualLevel().Id);
         foreach (Move move in solution()) drag(move.moveDots);
         run("wait 14");
@@ -74,7 +62,7 @@ public class MenuWindowTests : BoardGameTest
     [Fact]
     public void SocialActionsPayFiftyCoinsOnceAfterTheTimeAwayTheyAskFor()
     {
-        startInMenu();
+        startPastTutorial();
         run("press MenuManager.openFacebookForLikeUs", "wait 10", "press MenuManager.refreshCoinsQuantityLabels", "wait 5");
         Assert.Contains("OpenURL: https://www.facebook.com/", printed());
         Assert.Equal(250, (int)saved("coins"));
@@ -95,7 +83,7 @@ public class MenuWindowTests : BoardGameTest
     [Fact]
     public void TheStudioWindowOpensAndItsButtonsCloseIt()
     {
-        startInMenu();
+        startPastTutorial();
         run("press MenuManager.openBelvoRaWindow", "wait 1");
         Assert.NotNull(live<BelvoRaWindowController>().FirstOrDefault());
         run("click BackButton", "wait 1");
@@ -107,7 +95,7 @@ public class MenuWindowTests : BoardGameTest
     [Fact]
     public void TheMenuOpensTheAchievementsTheThemesAndTheTutorial()
     {
-        startInMenu();
+        startPastTutorial();
         run("press MenuManager.openAchievementsWindow", "wait 1");
         Assert.Equal("Achievs", Player.activeScene);
         run("press AchievsMan.backToMenu", "wait 1", "press MenuManager.openThemesWindow", "wait 1");

@@ -4,18 +4,12 @@ using Xunit;
 
 public class ShopTests : BoardGameTest
 {
-    void startInMenu(int spins = 0)
-    {
-        start("wait 1");
-        startWithPassed(LevelManager.Instance.getHeroGroupById(1).getBoards(), spins);
-    }
-
     static ShopWindowController shop { get { return live<ShopWindowController>().FirstOrDefault(); } }
 
     [Fact]
     public void TheShopOpensFromTheMenuAndFromABoardShowsItsPricesAndClosesByItsButton()
     {
-        startInMenu();
+        startPastTutorial();
         run("press MenuManager.openShopWindow", "wait 1");
         Assert.NotNull(shop);
         Assert.Equal("0.99 $", text("slot600PriceTMP"));
@@ -34,7 +28,7 @@ public class ShopTests : BoardGameTest
     [Fact]
     public void PurchasesAreRefusedUnpaidOrOfflineAndOnlyAPaidOneAddsCoinsOrSpins()
     {
-        startInMenu();
+        startPastTutorial();
         run("press MenuManager.openShopWindow", "wait 1", "press ShopWindowController.buyCoins 1000", "wait 1", "show");
         Assert.Contains("Something went wrong", printed());
         Assert.Equal(200, (int)saved("coins"));
@@ -59,7 +53,7 @@ public class ShopTests : BoardGameTest
     [Fact]
     public void AVideoPaysFiftyCoinsInTheMenuOnABoardAndInTheThemesButNotOffline()
     {
-        startInMenu();
+        startPastTutorial();
         run("press MenuManager.openShopWindow", "wait 1", "press ShopWindowController.showAdForCoins", "wait 5");
         Assert.Equal(250, (int)saved("coins"));
 
@@ -79,7 +73,7 @@ public class ShopTests : BoardGameTest
     [Fact]
     public void OnTheWheelAVideoGivesASpinNowOrDoublesTheCoinPrize()
     {
-        startInMenu();
+        startPastTutorial();
         run("press MenuManager.runFortuneWheel", "wait 1", "press MenuManager.showDontWaitAd", "wait 5");
         Assert.Equal(1, LevelManager.Instance.getFortuneSpins());
         Assert.NotNull(active("FortuneWheel"));
@@ -93,8 +87,7 @@ public class ShopTests : BoardGameTest
     [Fact]
     public void TheBoardBannerPaysACoinEverySevenSecondsUntilItIsTurnedOff()
     {
-        start("wait 1");
-        startWithPassed(LevelManager.Instance.getHeroGroupById(1).getBoards());
+        startPastTutorial();
         save("useBanner", true);
         start("wait 8", "press MenuManager.setBrainHero 2", "press MenuManager.closeFortuneWheelWindow", "press MenuManager.setBoardNumber 1", "wait 15");
         Assert.Equal("Board_Physics", Player.activeScene);
@@ -107,7 +100,7 @@ public class ShopTests : BoardGameTest
     [Fact]
     public void RestoringPurchasesShowsTheWaitMessageAndRestoresNothingUnpaid()
     {
-        startInMenu();
+        startPastTutorial();
         run("press MenuManager.restorePurchases", "show");
         Assert.Contains("Please wait", printed());
         run("wait 2");

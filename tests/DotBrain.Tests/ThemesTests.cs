@@ -1,4 +1,5 @@
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityPlayer;
 using Xunit;
@@ -9,9 +10,7 @@ public class ThemesTests : BoardGameTest
 
     void openThemes(int coins)
     {
-        start("wait 1");
-        save("coins", coins);
-        startWithPassed(LevelManager.Instance.getHeroGroupById(1).getBoards());
+        startPastTutorial(0, new JObject { ["coins"] = coins });
         run("press MenuManager.openThemesWindow", "wait 1");
         Assert.Equal("Themes", Player.activeScene);
     }
@@ -110,8 +109,7 @@ public class ThemesTests : BoardGameTest
     [Fact]
     public void TheWheelsSurpriseThemeShowsUnlockedInTheCarousel()
     {
-        start("wait 1");
-        startWithPassed(LevelManager.Instance.getHeroGroupById(1).getBoards(), 1);
+        startPastTutorial(1);
         run("press MenuManager.setNextWheelIdx 7", "swipe 540 1400 540 700 0.3", "wait 14", "press MenuManager.setLaterDrawSkin", "wait 3");
         Theme surprise = ThemeManager.Instance.getDrawTheme();
         run("press MenuManager.openThemesWindow", "wait 1");
