@@ -9,7 +9,6 @@ public static partial class Scenes
     public static void boot()
     {
         Player.reset();
-        storeListing();
         showExtras();
         Player.addScene("Intro", intro);
         Player.addScene("MainMenuHero", mainMenuHero);
@@ -21,7 +20,7 @@ public static partial class Scenes
     }
 
     // the products of the game as the Google Play console lists them
-    static void storeListing()
+    static void storeListing(List<Theme> themes)
     {
         Dictionary<string, float> prices = AndroidInAppPurchaseManager.storeListing;
         prices.Clear();
@@ -31,7 +30,7 @@ public static partial class Scenes
         prices["coinspack_million"] = 49.99f;
         prices["spins_10"] = 1.99f;
         prices["coffee"] = 2.99f;
-        foreach (Theme t in themes())
+        foreach (Theme t in themes)
         {
             if (t.getPrice() > 0.5f) prices["skin_" + t.getName()] = t.getPrice();
         }
@@ -61,7 +60,9 @@ public static partial class Scenes
         Build.set(level, "chestGroups", chests);
         Build.set(level, "specialBrains", Build.assets<Sprite>("specialBrain", 3));
 
-        Build.set(Build.comp<ThemeManager>("ThemeManager"), "themes", themes());
+        List<Theme> themeList = themes();
+        storeListing(themeList);
+        Build.set(Build.comp<ThemeManager>("ThemeManager"), "themes", themeList);
         Build.comp<AchievManager>("AchievManager");
         Build.set(Build.comp<MusicController>("MusicController"), "dotsClips", Build.assets<AudioClip>("dot", 16));
         Build.comp<IAPManager>("IAPManager");

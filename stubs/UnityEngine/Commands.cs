@@ -134,7 +134,9 @@ namespace UnityPlayer
             foreach (GameObject go in Player.allObjects())
             {
                 if (!go.activeInHierarchy) continue;
-                string text = go.GetComponent<TMP_Text>() != null ? go.GetComponent<TMP_Text>().text : go.GetComponent<Text>() != null ? go.GetComponent<Text>().text : null;
+                TMP_Text tmp = go.GetComponent<TMP_Text>();
+                Text uiText = go.GetComponent<Text>();
+                string text = tmp != null ? tmp.text : uiText != null ? uiText.text : null;
                 if (!string.IsNullOrEmpty(text)) say("  " + go.name + ": " + text.Replace("\n", " "));
                 Animator animator = go.GetComponent<Animator>();
                 if (animator != null && animator.enabled) say("  [animator] " + go.name + " in state " + animator.state);
