@@ -128,7 +128,8 @@ public static partial class Scenes
         return surprise;
     }
 
-    // the count-down clock of the locked wheel: six digits, each an animator with a state for every digit
+    // the count-down clock of the locked wheel: six digits, each an animator with a state for every digit,
+    // reached when the clock sets its TransitionTo
     static ClockManager reverseClock(Transform parent)
     {
         ClockManager clock = Build.comp<ClockManager>("ReverseClock", parent);
@@ -137,6 +138,7 @@ public static partial class Scenes
         {
             Animator a = Build.animator("Digit" + (i + 1), clock.transform, "Idle0", 1f);
             for (int d = 1; d <= 9; d++) a.defineState("Idle" + d, 1f);
+            for (int d = 0; d <= 9; d++) a.defineTransition("TransitionTo=" + d, "Idle" + d);
             digits[i] = a.gameObject.AddComponent<ClockController>();
         }
         Build.set(clock, "digitsArray", digits);

@@ -8,5 +8,5 @@ public class UnbiasedTime
 {
     public static readonly UnbiasedTime Instance = new UnbiasedTime();
 
-    public DateTime Now() { return Player.clockAtStart.AddSeconds(Player.realTime); }
+    public DateTime Now() { return Player.clockAtStart.AddSeconds(Player.realSeconds); }
 }

@@ -31,9 +31,12 @@ namespace UnityPlayer
         static AsyncOperation pendingAsync;
         static float fixedAccumulator;
 
+        // time is counted in frames, so that long waits stay exact
         internal static int frame;
-        internal static float time;
-        internal static float realTime;
+        static long realFrames;
+        internal static float time { get { return (float)(frame / 60.0); } }
+        internal static double realSeconds { get { return realFrames / 60.0; } }
+        internal static float realTime { get { return (float)realSeconds; } }
         internal static bool away;
         internal static float fixedTime;
         internal static bool escapeDown;
@@ -68,8 +71,7 @@ namespace UnityPlayer
             pendingAsync = null;
             activeScene = null;
             frame = 0;
-            time = 0;
-            realTime = 0;
+            realFrames = 0;
             away = false;
             clockAtStart = DateTime.Now;
             fixedTime = 0;
@@ -160,10 +162,9 @@ namespace UnityPlayer
         /// <summary>Runs one frame; the action, if given, runs where a touch or a button would (before the Updates).</summary>
         internal static void runFrame(Action during = null)
         {
-            realTime += FrameTime;
+            realFrames++;
             if (away) return;
             frame++;
-            time += FrameTime;
             fixedAccumulator += FrameTime;
             while (fixedAccumulator >= FixedStep - 1e-6f)
             {

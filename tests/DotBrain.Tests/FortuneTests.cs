@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using UnityPlayer;
 using Xunit;
@@ -74,17 +75,31 @@ public class FortuneTests : BoardGameTest
         Assert.Equal(1, LevelManager.Instance.getFortuneSpins());
     }
 
+    // the seconds that the locked wheel's clock shows (hh:mm:ss, one animator state a digit)
+    int clockShown()
+    {
+        run("show");
+        int[] d = Regex.Matches(printed(), @"Digit\d in state Idle(\d)").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+        Assert.Equal(6, d.Length);
+        return (d[0] * 10 + d[1]) * 3600 + (d[2] * 10 + d[3]) * 60 + d[4] * 10 + d[5];
+    }
+
     [Fact]
     public void WithoutSpinsTheLockedWheelCountsDownToTheNextSpin()
     {
-        startPastTutorial(0, new JObject { ["nextSpinTime"] = DateTime.Now.AddSeconds(70) });
-        run("press MenuManager.runFortuneWheel", "wait 1", "show");
+        startPastTutorial(0, new JObject { ["nextSpinTime"] = DateTime.Now.AddMinutes(3) });
+        run("press MenuManager.runFortuneWheel", "wait 1");
         Assert.NotNull(active("LockedWheelWindow"));
-        string shown = printed();
-        Assert.Contains("Digit3 in state Idle0", shown);
-        Assert.Contains("Digit4 in state Idle1", shown);
+        int first = clockShown();
+        Assert.InRange(first, 120, 180);
 
-        run("wait 65");
+        run("wait 60");
+        int later = clockShown();
+        Assert.InRange(first - later, 59, 61);
+
+        run("wait " + (later - 1));
+        Assert.Equal(0, LevelManager.Instance.getFortuneSpins());
+        run("wait 2");
         Assert.Equal(1, LevelManager.Instance.getFortuneSpins());
         Assert.NotNull(active("FortuneWheel"));
     }
