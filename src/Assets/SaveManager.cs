@@ -204,7 +204,7 @@ public class SaveManager : MonoBehaviour {
 
 	public bool loadRateUs()
 	{
-		bool rateUsState = true;
+		bool rateUsState = false;
 
 		if (ES2.Exists(savePath + "?tag=rate")) {
 			rateUsState = ES2.Load<bool> (savePath + "?tag=rate");

@@ -47,16 +47,31 @@ public class MenuWindowTests : BoardGameTest
         Assert.True(Player.quitRequested);
     }
 
-    [Fact]
-    public void PassingARateUsBoardShowsThePopUpOnTheNextMenuAndSavesTheAnswer()
+    // plays a board of the rate-us list and answers whether the rate-us pop-up showed after it
+    bool rateUsShownAfter(int hero, int board)
     {
-        openBoard(3, 3);
-        Assert.Equal("e86050d6", LevelManager.Instance.getActualLevel().Id);
+        openBoard(hero, board);
+        Assert.Contains(LevelManager.Instance.getActualLevel().Id, "e86050d6,5037ac15,7e68bd00");
+        printed();
         foreach (Move move in solution()) drag(move.moveDots);
         run("wait 14");
-        Assert.Contains("Rate-us pop-up", printed());
+        return printed().Contains("Rate-us pop-up");
+    }
+
+    [Fact]
+    public void TheRateUsPopUpComesBackAfterRemindAlsoAfterARestartAndNeverAfterDecline()
+    {
+        Assert.True(rateUsShownAfter(3, 3));
+        run("click RemindButton");
+        Assert.False(LevelManager.Instance.getRatedUsState());
+
+        start("wait 8");
+        Assert.True(rateUsShownAfter(5, 3));
         run("click DeclineButton");
         Assert.True((bool)saved("rate"));
+
+        start("wait 8");
+        Assert.False(rateUsShownAfter(7, 5));
     }
 
     [Fact]
@@ -78,6 +93,10 @@ public class MenuWindowTests : BoardGameTest
 
         run("press MenuManager.openTwitterPage");
         Assert.Contains("OpenURL: https://twitter.com/ExampleStudio", printed());
+        run("press MenuManager.openOurAppStore");
+        Assert.Contains("OpenURL: https://play.google.com/store/apps/developer?id=ExampleStudio", printed());
+        run("offline", "press MenuManager.openOurAppStore");
+        Assert.DoesNotContain("OpenURL", printed());
     }
 
     [Fact]

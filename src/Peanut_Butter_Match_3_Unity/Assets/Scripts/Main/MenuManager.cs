@@ -3462,6 +3462,8 @@ public class MenuManager : MonoBehaviour
         {
             return;
         }
+
+        Application.OpenURL("https://play.google.com/store/apps/developer?id=ExampleStudio");
     }
 
     public void openBelvoRaSite()
