@@ -14,9 +14,11 @@ public static partial class Scenes
         Build.set(man, "achievCompleteElemPrefab", achievCard("AchievCompleteCard"));
     }
 
+    // a card prefab at the base scale that AchievsMan sizes the cards from
     static GameObject achievCard(string name)
     {
         GameObject card = Build.obj(name);
+        card.transform.localScale = new Vector3(0.4f, 0.4f, 1);
         card.AddComponent<SpriteRenderer>();
         card.AddComponent<AchievElem>();
         return Player.makeAsset(card);

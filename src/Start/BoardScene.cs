@@ -6,7 +6,7 @@ using UnityPlayer;
 
 public static partial class Scenes
 {
-    const int HangWindowLayer = 8;
+    const int HANG_WINDOW_LAYER = 8;
 
     // "Board_Physics": one board of a hero or a chest
     static void boardPhysics()
@@ -81,7 +81,7 @@ public static partial class Scenes
     static GameObject hangWindow(string name)
     {
         GameObject w = Build.obj(name, null, 0, 5.4f, -1);
-        w.layer = HangWindowLayer;
+        w.layer = HANG_WINDOW_LAYER;
         w.AddComponent<SpriteRenderer>();
         w.AddComponent<Rigidbody2D>();
         w.AddComponent<BoxCollider2D>().size = new Vector2(5, 4);

@@ -6,10 +6,10 @@ using UnityPlayer;
 
 public static partial class Scenes
 {
-    const float BarY = 3.2f;
-    const float BrainY = 1.6f;
-    const float PackX = -2.38f;
-    const float HandleStep = 1.3f;
+    const float BAR_Y = 3.2f;
+    const float BRAIN_Y = 1.6f;
+    const float PACK_X = -2.38f;
+    const float HANDLE_STEP = 1.3f;
 
     // "MainMenuHero": the bar of brain heroes and chests, the boards of the chosen one, the fortune wheel and the windows
     static void mainMenuHero()
@@ -21,11 +21,11 @@ public static partial class Scenes
         BarManager bar = Build.comp<BarManager>("BarManager");
         MenuManager menu = Build.comp<MenuManager>("MenuManager");
 
-        GameObject heroesBar = Build.obj("HeroesBar", null, 0, BarY);
-        Transform pack = Build.obj("MainHandlesPack", heroesBar.transform, PackX).transform;
+        GameObject heroesBar = Build.obj("HeroesBar", null, 0, BAR_Y);
+        Transform pack = Build.obj("MainHandlesPack", heroesBar.transform, PACK_X).transform;
         GameObject heroesBrains = Build.obj("HeroesBrainsContainer");
-        GameObject levelsBar = inactive(Build.obj("LevelsBar", null, 0, BarY));
-        Transform subPack = Build.obj("SubHandlesPack", levelsBar.transform, PackX).transform;
+        GameObject levelsBar = inactive(Build.obj("LevelsBar", null, 0, BAR_Y));
+        Transform subPack = Build.obj("SubHandlesPack", levelsBar.transform, PACK_X).transform;
         GameObject levelsBrains = inactive(Build.obj("LevelsBrainsContainer"));
 
         Transform[] handles = new Transform[LevelManager.BRAIN_HEROES];
@@ -36,29 +36,29 @@ public static partial class Scenes
         SubBrain[] subBrains = new SubBrain[LevelManager.MAX_BOARDS_PER_HERO];
         for (int i = 0; i < LevelManager.BRAIN_HEROES; i++)
         {
-            handles[i] = Build.obj("Handle" + (i + 1), pack, HandleStep * i).transform;
-            heroes[i] = Build.set(Build.comp<BrainHero>("BrainHero" + (i + 1), heroesBrains.transform, PackX + HandleStep * i, BrainY), "id", i + 1);
+            handles[i] = Build.obj("Handle" + (i + 1), pack, HANDLE_STEP * i).transform;
+            heroes[i] = Build.set(Build.comp<BrainHero>("BrainHero" + (i + 1), heroesBrains.transform, PACK_X + HANDLE_STEP * i, BRAIN_Y), "id", i + 1);
             heroes[i].gameObject.AddComponent<SpriteRenderer>();
             heroes[i].gameObject.AddComponent<Rigidbody2D>();
             brains[i] = heroes[i].transform;
         }
         for (int i = 0; i < LevelManager.MAX_BOARDS_PER_HERO; i++)
         {
-            handlesSub[i] = Build.obj("SubHandle" + (i + 1), subPack, HandleStep * i).transform;
-            subBrains[i] = Build.set(Build.comp<SubBrain>("SubBrain" + (i + 1), levelsBrains.transform, PackX + HandleStep * i, BrainY), "num", i + 1);
+            handlesSub[i] = Build.obj("SubHandle" + (i + 1), subPack, HANDLE_STEP * i).transform;
+            subBrains[i] = Build.set(Build.comp<SubBrain>("SubBrain" + (i + 1), levelsBrains.transform, PACK_X + HANDLE_STEP * i, BRAIN_Y), "num", i + 1);
             subBrains[i].gameObject.AddComponent<Rigidbody2D>();
             brainsSub[i] = subBrains[i].transform;
         }
         // four chests hang after their heroes; the fifth closes the bar at its right end
-        int[] afterHero = { 3, 7, 11, 15, 21 };
         Transform[] handlesChest = new Transform[LevelManager.CHESTS_QUANTITY];
         Transform[] chestTransforms = new Transform[LevelManager.CHESTS_QUANTITY];
         Chest[] chests = new Chest[LevelManager.CHESTS_QUANTITY];
         for (int i = 0; i < LevelManager.CHESTS_QUANTITY; i++)
         {
-            float x = HandleStep * (afterHero[i] - 1) + HandleStep / 2;
+            int afterHero = i < CHESTS_AFTER_HEROES.Length ? CHESTS_AFTER_HEROES[i] : LevelManager.BRAIN_HEROES + 1;
+            float x = HANDLE_STEP * (afterHero - 1) + HANDLE_STEP / 2;
             handlesChest[i] = Build.obj("ChestHandle" + (i + 1), pack, x).transform;
-            chests[i] = Build.set(Build.comp<Chest>("Chest" + (i + 1), heroesBrains.transform, PackX + x, BrainY), "id", i + 1);
+            chests[i] = Build.set(Build.comp<Chest>("Chest" + (i + 1), heroesBrains.transform, PACK_X + x, BRAIN_Y), "id", i + 1);
             chests[i].gameObject.AddComponent<SpriteRenderer>();
             chestTransforms[i] = chests[i].transform;
         }
@@ -85,12 +85,20 @@ public static partial class Scenes
         Build.set(menu, "passedText", Build.comp<TextMeshProUGUI>("passedText", avatarPanel.transform));
         Build.set(menu, "chestPanel", awardPanel("ChestPanel", canvas.transform, "ChestPanelAnim", "0.6:showOpenChest", "1.2:showOpenEffect", "1.6:fadeOutSubBrains"));
         Build.set(menu, "chestHowToWindow", inactive(Build.obj("ChestHowToWindow", canvas.transform)).transform);
-        Build.set(menu, "fortuneCoinsCanvas", canvasGroup("FortuneCoinsCanvas", canvas.transform, false));
+        Build.set(menu, "swingTipWindow", inactive(Build.obj("SwingTipWindow", canvas.transform)).transform);
+        Build.set(menu, "afterSwingTipWindow", inactive(Build.obj("AfterSwingTipWindow", canvas.transform)).transform);
+        Build.set(menu, "tmpResetWindow", inactive(Build.obj("TmpResetWindow", canvas.transform)));
+        GameObject coinsCanvas = canvasGroup("FortuneCoinsCanvas", canvas.transform, false);
+        Build.set(menu, "fortuneCoinsCanvas", coinsCanvas);
+        Build.set(menu, "fortuneCoinsAwardText", Build.comp<TextMeshProUGUI>("fortuneCoinsAwardText", coinsCanvas.transform));
+        Build.set(menu, "doubleAwardCounterText", Build.comp<TextMeshProUGUI>("doubleAwardCounterText", coinsCanvas.transform));
         Build.set(menu, "fortuneDoubleCoinsButton", inactive(Build.obj("FortuneDoubleCoinsButton", canvas.transform)));
         Build.set(menu, "fortuneBoostAwardWindow", inactive(Build.obj("FortuneBoostAwardWindow", canvas.transform)));
         Build.set(menu, "fortuneSurpriseCanvas", surpriseCanvas(canvas.transform));
         Build.set(menu, "themesAdPanel", inactive(Build.obj("ThemesAdPanel", canvas.transform)).transform);
-        Build.set(menu, "coinsBoostPanel", inactive(Build.obj("CoinsBoostPanel", canvas.transform)));
+        GameObject boostPanel = inactive(Build.obj("CoinsBoostPanel", canvas.transform));
+        Build.set(menu, "coinsBoostPanel", boostPanel);
+        Build.set(menu, "coinsBoostClockLabel", Build.comp<TextMeshProUGUI>("coinsBoostClockLabel", boostPanel.transform));
         Build.set(menu, "swipeToSpinInfo", inactive(Build.obj("SwipeToSpinInfo", canvas.transform)));
         Build.set(menu, "backFromSubBrainsButton", inactive(Build.obj("BackFromSubBrainsButton", canvas.transform)));
         Build.set(menu, "preventClickPanel", inactive(Build.obj("PreventClickPanel", canvas.transform)));

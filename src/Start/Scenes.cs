@@ -6,6 +6,9 @@ using UnityPlayer;
 // components on them and the values they hold. Registered in build order; "Intro" is the first.
 public static partial class Scenes
 {
+    // the heroes after which the chests hang on the bar
+    static readonly int[] CHESTS_AFTER_HEROES = { 3, 7, 11, 15 };
+
     public static void boot()
     {
         Player.reset();
@@ -46,16 +49,15 @@ public static partial class Scenes
 
         LevelManager level = Build.comp<LevelManager>("LevelManager");
         List<HeroGroup> heroes = new List<HeroGroup>();
-        for (int id = 1; id <= 20; id++)
+        for (int id = 1; id <= LevelManager.BRAIN_HEROES; id++)
         {
             heroes.Add(Build.set(Build.set(Build.set(new HeroGroup(), "groupId", id), "heroName", "Hero " + id), "attributeName", "Attribute " + id));
         }
         Build.set(level, "heroGroups", heroes);
         List<ChestGroup> chests = new List<ChestGroup>();
-        int[] afterHero = { 3, 7, 11, 15 };
-        for (int id = 1; id <= afterHero.Length; id++)
+        for (int id = 1; id <= CHESTS_AFTER_HEROES.Length; id++)
         {
-            chests.Add(Build.set(Build.set(new ChestGroup(), "groupId", id), "afterHeroId", afterHero[id - 1]));
+            chests.Add(Build.set(Build.set(new ChestGroup(), "groupId", id), "afterHeroId", CHESTS_AFTER_HEROES[id - 1]));
         }
         Build.set(level, "chestGroups", chests);
         Build.set(level, "specialBrains", Build.assets<Sprite>("specialBrain", 3));

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityPlayer;
 
@@ -12,16 +12,23 @@ public static partial class Scenes
         Commands.showExtras.Add(dots);
         Commands.showExtras.Add(menuStates);
         Commands.showExtras.Add(centredTheme);
+        Commands.showExtras.Add(openWindows);
     }
 
-    // the theme whose slot is at the centre of the themes carousel, and the panel shown for it
+    // the windows that are open, also those with no text or touch that would show them
+    static IEnumerable<string> openWindows()
+    {
+        foreach (GameObject go in Player.allObjects())
+        {
+            if (go.activeInHierarchy && go.name.EndsWith("Window")) yield return "window " + go.name + " open";
+        }
+    }
+
+    // the theme that the themes carousel shows at its centre (the chooser's own), and the panel shown for it
     static IEnumerable<string> centredTheme()
     {
-        GameObject carousel = GameObject.Find("CarouselContainer");
-        if (carousel == null) yield break;
-        List<Transform> slots = carousel.GetComponentsInChildren<Transform>().Where(t => t.parent == carousel.transform).ToList();
-        Transform centred = slots.OrderBy(t => System.Math.Abs(t.position.x)).First();
-        Theme theme = ThemeManager.Instance.getThemeByIndex(slots.IndexOf(centred));
+        if (GameObject.Find("CarouselContainer") == null) yield break;
+        Theme theme = (Theme)typeof(ThemesChooser).GetField("actShowTheme", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ThemesChooser.Instance);
         yield return "centred theme " + theme.getName() + (theme.isThemeUnlocked() ? " unlocked" : " locked") + (ThemeManager.Instance.getActualTheme() == theme ? ", chosen" : string.Empty);
         foreach (string panel in new[] { "SetThemePanel", "CoinsCashPanel", "CoinsOnlyPanel", "PivotyPanel" })
         {

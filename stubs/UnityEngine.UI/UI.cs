@@ -13,6 +13,7 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { listeners.Add(call); }
         public void RemoveAllListeners() { listeners.Clear(); }
+        internal bool empty { get { return listeners.Count == 0; } }
 
         internal void Invoke()
         {

@@ -74,7 +74,7 @@ namespace UnityPlayer
             Component c = Player.findActive(typeName);
             if (c == null)
             {
-                say("press: no active " + typeName);
+                say("press: no active " + typeName + " in this scene (a scene's button reaches only the scene's own objects)");
                 return;
             }
             int args = arg == null ? 0 : 1;
@@ -97,6 +97,11 @@ namespace UnityPlayer
             if (button == null)
             {
                 say("click: no active button " + name);
+                return;
+            }
+            if (button.onClick.empty)
+            {
+                say("click: " + name + " has no action set by the code (press reaches the scene's handlers)");
                 return;
             }
             bool pressed = false;

@@ -124,7 +124,6 @@ namespace UnityEngine
         string entry;
         string current;
         float stateTime;
-        Dictionary<string, int> parameters = new Dictionary<string, int>();
 
         /// <summary>Scene authoring: a clip of the given length with events ("time:function" pairs).</summary>
         public void defineState(string name, float length, params string[] events)
@@ -151,12 +150,11 @@ namespace UnityEngine
             stateTime = 0;
         }
 
-        public void SetBool(string name, bool value) { setParameter(name, value ? "true" : "false", value ? 1 : 0); }
-        public void SetInteger(string name, int value) { setParameter(name, value.ToString(), value); }
+        public void SetBool(string name, bool value) { setParameter(name, value ? "true" : "false"); }
+        public void SetInteger(string name, int value) { setParameter(name, value.ToString()); }
 
-        void setParameter(string name, string text, int value)
+        void setParameter(string name, string text)
         {
-            parameters[name] = value;
             foreach (KeyValuePair<string, string> t in transitions)
             {
                 if (t.Key == name + "=" + text && current != t.Value) Play(t.Value);
@@ -186,12 +184,11 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Disabling an animator sends it back to its entry state with its parameters cleared.</summary>
+        /// <summary>Disabling an animator sends it back to its entry state.</summary>
         internal void rewind()
         {
             current = entry;
             stateTime = 0;
-            parameters.Clear();
         }
     }
 

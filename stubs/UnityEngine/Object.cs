@@ -90,15 +90,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        internal Component GetComponent(Type type)
-        {
-            foreach (Component c in components)
-            {
-                if (type.IsInstanceOfType(c) && !c.isDestroyed) return c;
-            }
-            return null;
-        }
-
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)

@@ -497,9 +497,13 @@ namespace UnityPlayer
 
         internal static void dontDestroyOnLoad(Object target)
         {
-            GameObject go = target is Component ? ((Component)target).gameObject : (GameObject)target;
+            root(target is Component ? ((Component)target).gameObject : (GameObject)target).keepOnLoad = true;
+        }
+
+        static GameObject root(GameObject go)
+        {
             while (go.tr.parentTr != null) go = go.tr.parentTr.go;
-            go.keepOnLoad = true;
+            return go;
         }
 
         internal static GameObject find(string name)
@@ -515,11 +519,12 @@ namespace UnityPlayer
         /// <summary>Every live object of the scenes, in the order they were made.</summary>
         public static IEnumerable<GameObject> allObjects() { return objects.ToArray(); }
 
-        /// <summary>The active component of a type whose name is given (what a scene's button is wired to).</summary>
+        /// <summary>The active component of a type whose name is given, on an object of the scene (not kept across
+        /// scenes): what a scene's button can be wired to.</summary>
         internal static Component findActive(string typeName)
         {
             return behaviours.FirstOrDefault(c => c.GetType().Name == typeName && !c.isDestroyed && c.go.activeInHierarchy
-                && (!(c is Behaviour) || ((Behaviour)c).enabled));
+                && (!(c is Behaviour) || ((Behaviour)c).enabled) && !root(c.go).keepOnLoad);
         }
 
         // ---------------------------------------------------------------- instantiate

@@ -98,13 +98,18 @@ public class ShopTests : BoardGameTest
     }
 
     [Fact]
-    public void RestoringPurchasesShowsTheWaitMessageAndRestoresNothingUnpaid()
+    public void RestoringPurchasesUnlocksAThemePaidOutsideTheGame()
     {
         startPastTutorial();
+        AndroidInAppPurchaseManager.Client.payNextPurchase("skin_desert");
+        AndroidInAppPurchaseManager.Client.Purchase("skin_desert");
+        run("wait 1");
+        Assert.False(ThemeManager.Instance.getThemeByName("desert").isThemeUnlocked());
+
         run("press MenuManager.restorePurchases", "show");
         Assert.Contains("Please wait", printed());
         run("wait 2");
-        Assert.Equal(200, (int)saved("coins"));
-        Assert.Empty(saved("unlockedSkins") ?? new Newtonsoft.Json.Linq.JArray());
+        Assert.True(ThemeManager.Instance.getThemeByName("desert").isThemeUnlocked());
+        Assert.Contains("desert", saved("unlockedSkins").Select(t => (string)t));
     }
 }
