@@ -15,7 +15,8 @@ namespace UnityPlayer
 {
     public static class Player
     {
-        internal const float FrameTime = 1f / 60f;
+        const int FramesPerSecond = 60;
+        internal const float FrameTime = 1f / FramesPerSecond;
         const float FixedStep = 0.02f;
 
         static List<GameObject> objects = new List<GameObject>();
@@ -34,8 +35,8 @@ namespace UnityPlayer
         // time is counted in frames, so that long waits stay exact
         internal static int frame;
         static long realFrames;
-        internal static float time { get { return (float)(frame / 60.0); } }
-        internal static double realSeconds { get { return realFrames / 60.0; } }
+        internal static float time { get { return (float)((double)frame / FramesPerSecond); } }
+        internal static double realSeconds { get { return (double)realFrames / FramesPerSecond; } }
         internal static float realTime { get { return (float)realSeconds; } }
         internal static bool away;
         internal static float fixedTime;
