@@ -105,7 +105,9 @@ namespace UnityEngine
     {
         public WWW(string url) { Console.WriteLine("WWW: " + url + " (no network: nothing downloaded)"); }
         public bool isDone { get { return true; } }
+        public string error { get { return "no network"; } }
         public void LoadImageIntoTexture(Texture2D tex) { }
+        public void Dispose() { }
     }
 
     /// <summary>No Android device: the package list is empty.</summary>
@@ -119,6 +121,7 @@ namespace UnityEngine
 
         public T Get<T>(string fieldName) { return typeof(T) == typeof(string) ? (T)(object)string.Empty : default(T); }
         public T GetStatic<T>(string fieldName) { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject() : default(T); }
+        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

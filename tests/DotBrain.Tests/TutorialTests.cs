@@ -61,7 +61,10 @@ public class TutorialTests : BoardGameTest
     [Fact]
     public void UndoAndHintCostCoinsAndThePauseWindowRestartsOrLeaves()
     {
-        openTutorial();
+        start("wait 8", "press MenuManager.setBrainHero 1", "wait 2", "press TutorialManager.useHint", "wait 5");
+        Assert.Equal(200, LevelManager.Instance.getCoins());
+        Assert.Equal(5, remainMoves);
+
         drag(solution()[0].moveDots);
         run("press TutorialManager.useUndo true", "wait 5");
         Assert.Equal(195, LevelManager.Instance.getCoins());

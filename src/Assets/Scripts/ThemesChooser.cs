@@ -414,7 +414,7 @@ public class ThemesChooser : MonoBehaviour {
 			LevelManager.Instance.addSkinToUnlockedList(unlockTheme.getName());
 		}
 
-		StartCoroutine(showBuyEffect(actThemeIdx));
+		StartCoroutine(showBuyEffect(ThemeManager.Instance.getThemeIndexByName(unlockTheme.getName())));
 		AchievManager.Instance.actualizeAchievmentsByGroupId(3);
 	}
 
@@ -605,7 +605,7 @@ public class ThemesChooser : MonoBehaviour {
 		WWW www = new WWW(url);
 		yield return www;
 
-		if (www.isDone) {
+		if (www.isDone && string.IsNullOrEmpty(www.error)) {
 			www.LoadImageIntoTexture(tex);
 
 			string shareText = "https://play.google.com/store/apps/details?id=com.lanvotra.dotbrain";
@@ -614,6 +614,7 @@ public class ThemesChooser : MonoBehaviour {
 		} else {
 			UIManager.Instance.failWallpaperMsg();
 		}
+		www.Dispose();
 	}
 	
 	public void saveThemeToGallery() {
@@ -652,7 +653,7 @@ public class ThemesChooser : MonoBehaviour {
 		WWW www = new WWW(url);
 		yield return www;
 		
-		if (www.isDone) {
+		if (www.isDone && string.IsNullOrEmpty(www.error)) {
 			www.LoadImageIntoTexture(tex);
 			
 			//Subscribe to the Result event.
@@ -661,6 +662,7 @@ public class ThemesChooser : MonoBehaviour {
 		} else {
 			UIManager.Instance.failWallpaperMsg();
 		}
+		www.Dispose();
 
 		Destroy(tex);
 	}

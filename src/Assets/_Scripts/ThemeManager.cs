@@ -253,7 +253,7 @@ public class ThemeManager : MonoBehaviour
 
         int maxCost = 0;
 
-        int coins = LevelManager.Instance.getCoins();
+        int coins = LevelManager.Instance != null ? LevelManager.Instance.getCoins() : 0;
 
         for (int i = 0; i < themes.Count; i++)
         {

@@ -133,6 +133,7 @@ public class WindowsManager : MonoBehaviour {
 		rightHangWindowHandle = null;
 		VectorLine.Destroy(ref leftHangWindowLine);
 		VectorLine.Destroy(ref rightHangWindowLine);
+		DOTween.Kill(actHangWindow.transform);
         actHangWindow.transform.localPosition = new Vector3(0, hangInitPosY, actHangWindow.transform.localPosition.z);
         actHangWindow.transform.localEulerAngles = new Vector3(0, 0, 0);
         actHangWindow.SetActive(false);

@@ -1187,6 +1187,8 @@ public class LevelManager : MonoBehaviour
         }
 
         setLevelByBoardId(levelId);
+        actBoardNumber = actHeroGroup.getBoards().IndexOf(levelId) + 1;
+        resetSessionMetrics();
     }
 
     public List<HeroState> getStatesFromBoardsOfActChestGroup()

@@ -449,7 +449,11 @@ public class DotTut : MonoBehaviour
         if (TutorialManager.Instance == null) {
             return;
         }
-        actMoveHistory = new MoveHistory(new Place(row, col), new Place(actRow, actCol));
+        actMoveHistory = new MoveHistory(new Place(row, col), new Place(endRow > actRow ? endRow : actRow, actCol));
+        actMoveHistory.addSubMove(new SubMove(new Place(row, col), new Place(actRow, actCol)));
+        if (endRow > actRow) {
+            actMoveHistory.addSubMove(new SubMove(new Place(actRow, actCol), new Place(endRow, actCol)));
+        }
         
         Vector2 start = TutorialManager.Instance.getDotsPosFromBoard(row, col);
         Vector2 end = TutorialManager.Instance.getDotsPosFromBoard(actRow, actCol);

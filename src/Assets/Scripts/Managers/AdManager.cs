@@ -332,7 +332,7 @@ public class AdManager : MonoBehaviour {
     }
 
     public void destroyAdmobBanner() {
-        if (bannerView != null && admobReady) {
+        if (bannerView != null) {
             bannerView.Destroy();
             bannerView = null;
             admobReady = false;

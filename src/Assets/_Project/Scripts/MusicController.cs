@@ -195,11 +195,11 @@ public class MusicController : MonoBehaviour
     {
         if (LevelManager.Instance.musicOn())
         {
-            playBgMusic();
+            playGamePlayMusic();
         }
         else
         {
-            stopBgMusic();
+            stopGamePlayMusic();
         }
     }
 

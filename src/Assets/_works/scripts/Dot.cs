@@ -556,7 +556,12 @@ public class Dot : MonoBehaviour
 
         //create movehisttory for fall
         actMoveHistory = new MoveHistory(new Place(row, col),
-                                         new Place(actRow, actCol));
+                                         new Place(endRow > actRow ? endRow : actRow, actCol));
+        actMoveHistory.addSubMove(new SubMove(new Place(row, col), new Place(actRow, actCol)));
+        if (endRow > actRow)
+        {
+            actMoveHistory.addSubMove(new SubMove(new Place(actRow, actCol), new Place(endRow, actCol)));
+        }
 
         Vector2 actPos = PlayManagerPhysics.Instance.getDotsPosFromBoard(row, col);
         Vector2 destPos = PlayManagerPhysics.Instance.getDotsPosFromBoard(actRow, actCol);

@@ -3640,6 +3640,7 @@ public class MenuManager : MonoBehaviour
         {
             AndroidJavaObject packageInfo = installedPackages.Call<AndroidJavaObject>("get", i);
             string packageName = packageInfo.Get<string>("packageName");
+            packageInfo.Dispose();
 
             if (packageName.Contains(package))
             {

@@ -1699,6 +1699,10 @@ public class TutorialManager : MonoBehaviour {
 			return ;
 		}
 
+		if (tutorialState==GameState.WaitingForTip) {
+			return ;
+		}
+
 		int coins=LevelManager.Instance.getCoins();
 		if (coins<HINT_PRICE) {
 			coinsPanel.DOJumpAnchorPos(Vector2.zero,20f,8,4.0f);
