@@ -880,9 +880,9 @@ public class ThemesChooser : MonoBehaviour {
 	}
 
 	private IEnumerator afterShowAdCoroutine() {
-		LevelManager.Instance.changeCoinsQuantity(50);
+		LevelManager.Instance.changeCoinsQuantity(LevelManager.COINS_FROM_AD);
 		closeShopWindow();
-		yield return StartCoroutine(showCoinsAwardEffectFromAd(50));
+		yield return StartCoroutine(showCoinsAwardEffectFromAd(LevelManager.COINS_FROM_AD));
 	}
 
 	private IEnumerator showCoinsAwardEffectFromAd(int coinsQuantity) {

@@ -237,7 +237,7 @@ public class FortuneManager : MonoBehaviour {
     }
 
     void checkResult(float angle) {
-        for (int i = 0; i < 14; i++) {
+        for (int i = 0; i < myFields.Length; i++) {
             WheelField wf = myFields[i];
             if (wf.pointBetween(angle)) {
                 if (wf.getFieldType() == WheelFieldType.COINS) {
@@ -264,7 +264,7 @@ public class FortuneManager : MonoBehaviour {
     }
 
     void setWheelRandomPosition() {
-        int i = UnityEngine.Random.Range(0, 14);
+        int i = UnityEngine.Random.Range(0, myFields.Length);
         float rand = myFields[i].getMiddlePoint();
         wheelTransform.eulerAngles = new Vector3(0, 0, rand);
     }

@@ -979,7 +979,7 @@ public class MenuManager : MonoBehaviour
         DOTween.To(() => avatarCounterBar.valueCurrent, x => avatarCounterBar.valueCurrent = x, destCounterValue, 0.7f).SetEase(Ease.Linear);
         DOTween.To(() => avatarCounterEndBar.valueCurrent, x => avatarCounterEndBar.valueCurrent = x, destEndBarValue, 0.7f).SetEase(Ease.Linear);
 
-        yield return new WaitForSeconds(MINIMIZE_FORTUNE_SCALE);
+        yield return new WaitForSeconds(0.4f);
         Transform attrTrans = subBrains[newUnlockBoardNumber - 1].getAttributeTransform();
         if (attrTrans != null)
         {
@@ -1297,7 +1297,7 @@ public class MenuManager : MonoBehaviour
 
         if (showBoost)
         {
-            yield return new WaitForSeconds(MINIMIZE_FORTUNE_SCALE);
+            yield return new WaitForSeconds(0.4f);
             Tween myTween = fortuneCoinsAwardPanel.DOScale(new Vector3(1.3f, 1.3f, 1), 0.6f).SetLoops(1, LoopType.Yoyo).SetEase(Ease.OutBack);
 
             GameObject boostEffectObj = Instantiate(boostEffect, worldPos, Quaternion.identity);
@@ -1464,7 +1464,7 @@ public class MenuManager : MonoBehaviour
 
         if (showBoost)
         {
-            yield return new WaitForSeconds(MINIMIZE_FORTUNE_SCALE);
+            yield return new WaitForSeconds(0.4f);
             Tween myTween = fortuneCoinsAwardPanel.DOScale(new Vector3(1.3f, 1.3f, 1), 0.6f).SetLoops(1, LoopType.Yoyo).SetEase(Ease.OutBack);
 
             GameObject boostEffectObj = Instantiate(boostEffect, worldPos, Quaternion.identity);
@@ -1488,8 +1488,8 @@ public class MenuManager : MonoBehaviour
             //Double for ads
             fortuneDoubleCoinsButton.transform.localScale = new Vector3(0.05f, 0.05f, 1);
             fortuneDoubleCoinsButton.SetActive(true);
-            scaleUpFadeIn(fortuneDoubleCoinsButton, MINIMIZE_FORTUNE_SCALE);
-            yield return new WaitForSeconds(MINIMIZE_FORTUNE_SCALE);
+            scaleUpFadeIn(fortuneDoubleCoinsButton, 0.4f);
+            yield return new WaitForSeconds(0.4f);
 
             clickDoubleCoins = false;
             bool canHideDoubleCoins = false;
@@ -1529,7 +1529,7 @@ public class MenuManager : MonoBehaviour
 
                 if (adResult == AdResult.Success)
                 {
-                    yield return new WaitForSeconds(MINIMIZE_FORTUNE_SCALE);
+                    yield return new WaitForSeconds(0.4f);
                     Tween myTween = fortuneCoinsAwardPanel.DOScale(new Vector3(1.5f, 1.5f, 1), 0.6f).SetLoops(1, LoopType.Yoyo).SetEase(Ease.OutBack);
 
                     GameObject boostEffectObj = Instantiate(boostEffect, worldPos, Quaternion.identity);
@@ -2392,10 +2392,10 @@ public class MenuManager : MonoBehaviour
 
         if (adType == AdType.ShopAd)
         {
-            LevelManager.Instance.changeCoinsQuantity(50);
+            LevelManager.Instance.changeCoinsQuantity(LevelManager.COINS_FROM_AD);
 
             closeShopWindow();
-            yield return StartCoroutine(showCoinsAwardEffectFromAd(50));
+            yield return StartCoroutine(showCoinsAwardEffectFromAd(LevelManager.COINS_FROM_AD));
 
             AnalyticsManager.sendDesignEvent("view_ads:mainmenu:50");
         }
@@ -3041,7 +3041,7 @@ public class MenuManager : MonoBehaviour
     //UpdateCoinsBoost
     private IEnumerator showBoostReverseClock()
     {
-        WaitForSeconds oneSecond = new WaitForSeconds(MINIMIZE_FORTUNE_SCALE);
+        WaitForSeconds delay = new WaitForSeconds(0.4f);
         String unbiasedFormatted = String.Empty;
 
         DateTime endBoostTime = LevelManager.Instance.getEndBoostTime();
@@ -3062,7 +3062,7 @@ public class MenuManager : MonoBehaviour
                 }
 
                 coinsBoostClockLabel.text = unbiasedFormatted;
-                yield return oneSecond;
+                yield return delay;
 
                 unbiasedRemaining = endBoostTime - UnbiasedTime.Instance.Now();
             }
@@ -3946,11 +3946,11 @@ public class MenuManager : MonoBehaviour
 
         if (actRatioType == RatioType.Ratio_16_9)
         {
-            actTipWindow.localScale = new Vector3(MINIMIZE_FORTUNE_SCALE, MINIMIZE_FORTUNE_SCALE, 1);
+            actTipWindow.localScale = new Vector3(0.4f, 0.4f, 1);
         }
 
-        actTipWindow.DOMoveX(0, MINIMIZE_FORTUNE_SCALE);
-        yield return new WaitForSeconds(MINIMIZE_FORTUNE_SCALE);
+        actTipWindow.DOMoveX(0, 0.4f);
+        yield return new WaitForSeconds(0.4f);
     }
 
     private void hideActualTipWindow()
@@ -3958,7 +3958,7 @@ public class MenuManager : MonoBehaviour
         if (actTipWindow != null)
         {
             Transform hidenWindow = actTipWindow;
-            actTipWindow.DOMoveX(7, MINIMIZE_FORTUNE_SCALE).OnComplete(() =>
+            actTipWindow.DOMoveX(7, 0.4f).OnComplete(() =>
             {
                 hideTipWindow(hidenWindow);
             });

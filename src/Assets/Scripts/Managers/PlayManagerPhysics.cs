@@ -528,7 +528,7 @@ public class PlayManagerPhysics : MonoBehaviour
 
         var undoAnimate = false;
         while (undoAnimate == false) {
-            yield return new WaitForSeconds(checkPositionBound);
+            yield return new WaitForSeconds(0.1f);
             undoAnimate = checkAllDotsUndoAnimated();
         }
 
@@ -2028,10 +2028,10 @@ public class PlayManagerPhysics : MonoBehaviour
     }
 
     private IEnumerator afterShowAdCoroutine() {
-        LevelManager.Instance.changeCoinsQuantity(HINT_PRICE);
+        LevelManager.Instance.changeCoinsQuantity(LevelManager.COINS_FROM_AD);
 
         closeShopWindow();
-        yield return StartCoroutine(showCoinsAwardEffectFromAd(HINT_PRICE));
+        yield return StartCoroutine(showCoinsAwardEffectFromAd(LevelManager.COINS_FROM_AD));
     }
 
 
@@ -2224,7 +2224,7 @@ public class PlayManagerPhysics : MonoBehaviour
 
         yield return new WaitForSeconds(0.5f);
 
-        yield return new WaitForSeconds(checkPositionBound);
+        yield return new WaitForSeconds(0.1f);
         attributeImage.transform.localScale = new Vector3(0.05f, 0.05f, 1f);
         attributeImage.sprite = LevelManager.Instance.getActualHeroAttribute(false);
         attributeImage.gameObject.SetActive(true);

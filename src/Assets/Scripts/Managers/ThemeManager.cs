@@ -21,7 +21,7 @@ public class ThemeManager : MonoBehaviour
     private const float basePosDiff = 0.111f;
     private const float basePosY = 0.5f;
 
-    private float backgroundScale = 0.77f;
+    private float backgroundScale = baseScale;
     private float backgroundVerticalPos = 0;
 
     private int mostCostlyThemeIdx = -1;

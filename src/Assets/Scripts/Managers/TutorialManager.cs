@@ -421,7 +421,7 @@ public class TutorialManager : MonoBehaviour {
 
 		bool undoAnimate=false;
 		while (!undoAnimate) { 
-			yield return new WaitForSeconds(checkPositionBound);
+			yield return new WaitForSeconds(0.1f);
 			undoAnimate=checkAllDotsUndoAnimated();
 		}
 		yield return new WaitForSeconds(0.2f);

@@ -285,7 +285,7 @@ public class AchievsMan : MonoBehaviour
         float verticalCellMove = 1.5f;
 
         if (actRatioType == RatioType.Ratio_18_5_9) {
-            verticalCellMove = SWIPE_MAX_TIME; // some gap are to smal on 18_5:9 ratio so we must move them a bit
+            verticalCellMove = 1.3f; // some gap are to smal on 18_5:9 ratio so we must move them a bit
         }
 
 
