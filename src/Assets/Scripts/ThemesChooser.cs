@@ -818,9 +818,9 @@ public class ThemesChooser : MonoBehaviour {
 							slotsTranforms[i] = slot.transform;
 							slotsRenders[i] = slotRender;
 
-							SpriteRenderer[] bullShitSlotRenders = slot.GetComponentsInChildren<SpriteRenderer>();
+							SpriteRenderer[] slotChildRenders = slot.GetComponentsInChildren<SpriteRenderer>();
 
-							foreach (SpriteRenderer rendr in bullShitSlotRenders) {
+							foreach (SpriteRenderer rendr in slotChildRenders) {
 								if (rendr.gameObject.name.Equals("Shadow")) {
 									shadowsRenders[i] = rendr;
 								} else if (rendr.gameObject.name.Equals("Padlock")) {

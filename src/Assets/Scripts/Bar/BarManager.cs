@@ -603,14 +603,14 @@ public class BarManager : MonoBehaviour
 
     public void centerSubBrain(int levelId)
     {
-        bool ratio243 = false;
+        bool threeBoards = false;
 
         RatioType crntRatioType = LevelManager.Instance.getRatioType();
 
         if (subBrainsQuantity == LevelManager.MAX_BOARDS_PER_HERO_3)
         {
             levelId = 2;
-            ratio243 = true;
+            threeBoards = true;
         }
         else if (subBrainsQuantity == LevelManager.MAX_BOARDS_PER_HERO_5 && crntRatioType != RatioType.Ratio_16_9)
         {
@@ -652,7 +652,7 @@ public class BarManager : MonoBehaviour
             // The right end is always visible for the first three Min Game.
             // On other ratio devices even the other four levels right end
             // is always visible (5-min level).
-            if ( ! ratio243)
+            if ( ! threeBoards)
             {
                 float rBound = rightEndSub.position.x - rightBound;
 
@@ -676,8 +676,8 @@ public class BarManager : MonoBehaviour
         }
         else
         {
-            // Look at the comment few lines above (number 243)
-            if ( ! ratio243)
+            // Look at the comment few lines above (threeBoards)
+            if ( ! threeBoards)
             {
                 float lBound = leftBound - leftEndSub.position.x;
 

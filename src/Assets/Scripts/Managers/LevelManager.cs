@@ -1515,11 +1515,11 @@ public class LevelManager : MonoBehaviour
         heroGroups[0].setHeroState(HeroState.Unlocked);
         for (int i = 1; i < heroGroups.Count; i++)
         {
-            HeroGroup killer = heroGroups[i];
+            HeroGroup heroGroup = heroGroups[i];
 
-            if (killer != null)
+            if (heroGroup != null)
             {
-                killer.setHeroState(HeroState.Locked);
+                heroGroup.setHeroState(HeroState.Locked);
             }
 
         }

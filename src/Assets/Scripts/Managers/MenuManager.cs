@@ -752,10 +752,10 @@ public class MenuManager : MonoBehaviour
 
         yield return new WaitForSeconds(0.2f);
 
-        int actChestionId = LevelManager.Instance.getActualChestId();
-        if (actChestionId > 0)
+        int actChestId = LevelManager.Instance.getActualChestId();
+        if (actChestId > 0)
         {
-            refreshChestPanel(actChestionId, passedQuantity);
+            refreshChestPanel(actChestId, passedQuantity);
         }
 
         yield return new WaitForSeconds(0.5f);
@@ -2790,7 +2790,7 @@ public class MenuManager : MonoBehaviour
         coinsPanelRectTrans.gameObject.SetActive(false);
 
 
-        Sequence mySequence2 = DOTween.Sequence();
+        Sequence wheelSequence = DOTween.Sequence();
 
         float mulScaleForRatio = 1.485f;
         if (LevelManager.Instance.getRatioType() == RatioType.Ratio_16_9)
@@ -2802,7 +2802,7 @@ public class MenuManager : MonoBehaviour
 
         Tween wheelMoveTween = fortuneWheel.transform.DOMove(new Vector3(0, 0, 0), timeShowWheel).SetEase(Ease.Linear);
         Tween wheelScaleTween = fortuneWheel.transform.DOScale(new Vector3(mulScaleForRatio, mulScaleForRatio, 1), timeShowWheel).SetEase(Ease.InExpo);
-        mySequence2.Append(wheelMoveTween).Join(wheelScaleTween).OnComplete(showFortuneWheelTip);
+        wheelSequence.Append(wheelMoveTween).Join(wheelScaleTween).OnComplete(showFortuneWheelTip);
 
         if (UIManager.Instance != null)
         {
@@ -3808,11 +3808,11 @@ public class MenuManager : MonoBehaviour
     {
         tmpResetWindow.SetActive(true);
 
-        GameObject skkObj = GameObject.Find("SingleHeroText");
-        if (skkObj != null)
+        GameObject singleHeroTextObj = GameObject.Find("SingleHeroText");
+        if (singleHeroTextObj != null)
         {
-            Text skkText = skkObj.GetComponent<Text>();
-            skkText.text = "Unlock Hero " + LevelManager.devHeroToUnlock;
+            Text singleHeroText = singleHeroTextObj.GetComponent<Text>();
+            singleHeroText.text = "Unlock Hero " + LevelManager.devHeroToUnlock;
         }
     }
 

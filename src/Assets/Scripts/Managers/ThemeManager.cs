@@ -303,7 +303,7 @@ public class ThemeManager : MonoBehaviour
 
     public void selectDrawTheme()
     {
-        List<Theme> pul = new List<Theme>();
+        List<Theme> drawableThemes = new List<Theme>();
         for (int i = 0; i < themes.Count; i++)
         {
             Theme theme = themes[i];
@@ -311,12 +311,12 @@ public class ThemeManager : MonoBehaviour
             {
                 if (!theme.isThemeUnlocked() && theme.isBetOnly())
                 {
-                    pul.Add(theme);
+                    drawableThemes.Add(theme);
                 }
             }
         }
 
-        int cnt = pul.Count;
+        int cnt = drawableThemes.Count;
 
         if (cnt == 0)
         {
@@ -325,7 +325,7 @@ public class ThemeManager : MonoBehaviour
 
         int rndIdx = UnityEngine.Random.Range(0, cnt);
 
-        Theme themeToDraw = pul[rndIdx];
+        Theme themeToDraw = drawableThemes[rndIdx];
         if (themeToDraw != null)
         {
             themeToDraw.setThemeUnlocked();

@@ -316,11 +316,11 @@ public class AchievsMan : MonoBehaviour
 
             // Change star particle system layer
             MeshRenderer[] psRenderers = newSlot.GetComponentsInChildren<MeshRenderer>();
-            foreach (MeshRenderer item2 in psRenderers) {
-                if (item2 != null) {
+            foreach (MeshRenderer psRenderer in psRenderers) {
+                if (psRenderer != null) {
                     
-                    item2.sortingLayerName = "Default";
-                    item2.sortingOrder = 3;
+                    psRenderer.sortingLayerName = "Default";
+                    psRenderer.sortingOrder = 3;
                     
                 }
             }
