@@ -450,7 +450,7 @@ public class ThemesChooser : MonoBehaviour {
 
 		MusicController.Instance.playUnlockBrainClip();
 
-		GameObject effect = (GameObject)Instantiate(unlockEffect, slotsTranforms[buyThemeIdx].position, Quaternion.identity);
+		GameObject effect = Instantiate(unlockEffect, slotsTranforms[buyThemeIdx].position, Quaternion.identity);
 		
 		yield return new WaitForSeconds(0.3f);
 
@@ -510,7 +510,7 @@ public class ThemesChooser : MonoBehaviour {
 		if (myTheme != null) {
 			GameObject prefab = myTheme.getPrefabResource();
 			GameObject mySkinObj = 
-                (GameObject)Instantiate(prefab, prefab.transform.position, Quaternion.Euler(0, 0, 0));
+                Instantiate(prefab, prefab.transform.position, Quaternion.Euler(0, 0, 0));
 			mySkin = mySkinObj;
 			setSkinSize();
 			_2dxFX_Blur blur = mySkin.AddComponent<_2dxFX_Blur>();
@@ -567,7 +567,6 @@ public class ThemesChooser : MonoBehaviour {
 				coinsOnlyPanel.SetActive(false);
 			} else {
 				pivotyPanel.SetActive(false);
-				int actCoins = LevelManager.Instance.getCoins();
 				if (actTheme.getPrice() > 0.5) {
 					coinsCashPanel.SetActive(true);
 					coinsOnlyPanel.SetActive(false);
@@ -790,7 +789,7 @@ public class ThemesChooser : MonoBehaviour {
 				//skin tu nie jest kupiony atypowo czyli slot to zakupisz pieniedzmi
 				//niespodzianka dla nieznajaych
 				if (theme.isBetOnly() && !theme.isThemeUnlocked()) {
-					GameObject slot = (GameObject)Instantiate(surprisePrefab, surprisePrefab.transform.position, Quaternion.Euler(0, 0, 0));
+					GameObject slot = Instantiate(surprisePrefab, surprisePrefab.transform.position, Quaternion.Euler(0, 0, 0));
                 	SpriteRenderer slotRender = slot.GetComponent<SpriteRenderer>();
 
 					slot.transform.parent = carouselContainer;
@@ -807,7 +806,7 @@ public class ThemesChooser : MonoBehaviour {
 					if (themeObject != null) {
 						SpriteRenderer themeRenderer = themeObject.GetComponent<SpriteRenderer>();
 						if (themeRenderer != null) {
-							GameObject slot = (GameObject)Instantiate(slotPrefab, slotPrefab.transform.position, Quaternion.Euler(0, 0, 0));
+							GameObject slot = Instantiate(slotPrefab, slotPrefab.transform.position, Quaternion.Euler(0, 0, 0));
 							SpriteRenderer slotRender = slot.GetComponent<SpriteRenderer>();
 							slotRender.sprite = themeRenderer.sprite;
 
@@ -908,7 +907,7 @@ public class ThemesChooser : MonoBehaviour {
 
 		MusicController.Instance.playDrawCoinsClip();
 		Vector3 worldPos = Vector3.zero;
-		GameObject effect = (GameObject)Instantiate(coinsEffect, worldPos, Quaternion.identity);
+		GameObject effect = Instantiate(coinsEffect, worldPos, Quaternion.identity);
 
 		int tmpCoinsAward = 0;
 		DOTween.To(()=> tmpCoinsAward, x=> tmpCoinsAward = x, fullCoinsAward, 0.6f);

@@ -418,7 +418,6 @@ public class BarManager : MonoBehaviour
     {
         Vector3 crntOrigin = Camera.main.WorldToScreenPoint(mainHandlesPack.position);
 
-        float swidth = Screen.width;
         float sheight = Screen.height;
 
         swipeUpperBound = crntOrigin.y + Mathf.Round(sheight * 0.15f);

@@ -586,7 +586,7 @@ public class Dot : MonoBehaviour
             if (endRow > actRow)
             {
                 Vector2 endPos = PlayManagerPhysics.Instance.getDotsPosFromBoard(endRow, actCol);
-                Tween tweenFall = myTransform.DOMoveY(endPos.y, tweenTime * ((float)(endRow - actRow))).SetEase(Ease.Linear);
+                Tween tweenFall = myTransform.DOMoveY(endPos.y, tweenTime * (endRow - actRow)).SetEase(Ease.Linear);
                 sequence.Append(tweenFall);
             }//if
         }//if
@@ -603,7 +603,7 @@ public class Dot : MonoBehaviour
             if (endRow > actRow)
             {
                 Vector2 endPos = PlayManagerPhysics.Instance.getDotsPosFromBoard(endRow, actCol);
-                Tween tweenFall = myTransform.DOMoveY(endPos.y, tweenTime * ((float)(endRow - actRow))).SetEase(Ease.Linear);
+                Tween tweenFall = myTransform.DOMoveY(endPos.y, tweenTime * (endRow - actRow)).SetEase(Ease.Linear);
                 sequence.Append(tweenFall);
             }//if
         }//else
@@ -664,7 +664,7 @@ public class Dot : MonoBehaviour
                     path[4] = new Vector3(destPos.x, endPos.y, 0);
                 }
             }
-            float tweenTime = 0.3f + (baseTime * ((float)(endRow - actRow)));
+            float tweenTime = 0.3f + (baseTime * (endRow - actRow));
             Tween tweenPos = myTransform.DOLocalPath(path, tweenTime, PathType.CatmullRom).SetLoops(1).SetEase(Ease.Linear)
                                                 .OnStart(fallDownStart)
                                                 .OnComplete(fallDownComplete);

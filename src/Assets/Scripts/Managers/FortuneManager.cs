@@ -67,10 +67,8 @@ public class FortuneManager : MonoBehaviour {
 
         if (gesture.type == EasyTouch.EvtType.On_SwipeEnd) {
             float actionTime = gesture.actionTime;
-            float deltaTime = gesture.deltaTime;
             float swipeLength = gesture.swipeLength;
             EasyTouch.SwipeDirection swipeDir = gesture.swipe;
-            Vector2 swipeVec = gesture.swipeVector;
 
             
             if (swipeDir != EasyTouch.SwipeDirection.Down && swipeDir != EasyTouch.SwipeDirection.DownLeft && swipeDir != EasyTouch.SwipeDirection.DownRight &&

@@ -1129,8 +1129,6 @@ public class LevelManager : MonoBehaviour
             return false;
         }
 
-        bool isChestSubMode = false;
-
         List<string> boardsToPlay = new List<string>();
         if (actHeroGroup != null && actChestGroup == null)
         {
@@ -1139,7 +1137,6 @@ public class LevelManager : MonoBehaviour
         else if (actHeroGroup == null && actChestGroup != null)
         {
             boardsToPlay = actChestGroup.getBoards();
-            isChestSubMode = true;
         }
         else
         {
@@ -1320,7 +1317,6 @@ public class LevelManager : MonoBehaviour
 
     private void refreshHeroGroups()
     {
-        HeroState prevHeroGroupState = HeroState.Unlocked;
         bool prevHeroGroupAllBoardsPassed = false;
         int qty = heroGroups.Count;
         for (int i = 0; i < qty; i++)
@@ -1563,8 +1559,7 @@ public class LevelManager : MonoBehaviour
 
     #endregion
     #region LevelInit
-    private
-    void initHeroGroups()
+    private void initHeroGroups()
     {
         heroGroups[0].setHeroState(HeroState.Unlocked);
         heroGroups[0].addBoards("af9e823f");

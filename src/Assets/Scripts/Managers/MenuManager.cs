@@ -459,9 +459,6 @@ public class MenuManager : MonoBehaviour
         {
             fadeInOutCanvas.SetActive(true);
 
-            Color fadeOnColor = fadeInOutImage.color;
-            fadeOnColor.a = 0;
-
             Sequence fadeInSequence = DOTween.Sequence();
             fadeInSequence.Append(fadeInOutImage.DOFade(0.9f, 0.35f).SetEase(Ease.Linear));
             fadeInSequence.Append(fadeInOutImage.DOFade(0, 0.35f).SetEase(Ease.Linear));
@@ -667,7 +664,6 @@ public class MenuManager : MonoBehaviour
             if (LevelManager.Instance.getFortuneSpins() == 0 && !fortuneWheelIsActive && !BarManager.Instance.anyHangWindowIsOpen())
             {
                 float actT = Time.realtimeSinceStartup;
-                float diffT = (actT - LevelManager.Instance.getLastThemesAdShowTime());
 
                 float lastT = LevelManager.Instance.getLastThemesAdShowTime();
                 if (lastT == 0 || (actT - lastT > 600f))
@@ -3878,8 +3874,6 @@ public class MenuManager : MonoBehaviour
         float shortScreenSize = Camera.main.orthographicSize * 2f;
         float distFromMainScreenPixles = shortScreenSize / Screen.height * Screen.width;
         float biggerScreenRatio = Screen.width / distFromMainScreenPixles;
-
-        float spriteSizeWidthPixels = biggerScreenRatio * spriteSize.x;
 
         LevelManager.wheelSizeInPixels = biggerScreenRatio * spriteSize.x;
     }

@@ -383,7 +383,6 @@ public class PlayManagerPhysics : MonoBehaviour
     private IEnumerator loadSolvesList() {
         allSolutions = new List<Solution>();
 
-        var startT = Time.realtimeSinceStartup;
         var targetFile = (TextAsset) Resources.Load("Solves/" + boardId);
         var json = targetFile.text;
         allSolutions = JsonConvert.DeserializeObject<List<Solution>>(json);
@@ -391,7 +390,6 @@ public class PlayManagerPhysics : MonoBehaviour
 
         sortAllSolutions();
 
-        var endT = Time.realtimeSinceStartup;
         findNextProperMove();
 
         yield return null;
@@ -884,8 +882,6 @@ public class PlayManagerPhysics : MonoBehaviour
     private IEnumerator prepareBoardAfterMove() {
         dotsFallEnded = false;
         rockFallEnded = false;
-
-        var startMoveTime = Time.time;
 
         yield return new WaitForSeconds(fallDelayTime);
 
@@ -1775,8 +1771,6 @@ public class PlayManagerPhysics : MonoBehaviour
 
 
     private IEnumerator backToMenuWithFadeOutEffect() {
-        var time0 = Time.realtimeSinceStartup;
-
         if (fadeInOutImage != null) {
             fadeInOutCanvas.SetActive(true);
             fadeInOutImage.DOFade(1, 0.6f).SetEase(Ease.Linear);

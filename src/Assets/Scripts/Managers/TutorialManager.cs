@@ -278,15 +278,11 @@ public class TutorialManager : MonoBehaviour {
 	IEnumerator loadSolvesList() {
 		allSolutions=new List<Solution>();
 
-		float startT=Time.realtimeSinceStartup;
-
 		TextAsset targetFile = Resources.Load<TextAsset>("Solves/"+boardId);
         string json = targetFile.text;
 		allSolutions = JsonConvert.DeserializeObject<List<Solution>>(json);
 
 		sortAllSolutions();
-
-		float endT=Time.realtimeSinceStartup;
 
 		findNextProperMove();
 
@@ -744,8 +740,6 @@ public class TutorialManager : MonoBehaviour {
 		dotsFallEnded=false;
 		rockFallEnded=false;
 
-		float startMoveTime=Time.time;
-
 		yield return new WaitForSeconds(fallDelayTime);
 		StartCoroutine(makeDotsFallDownTweens());
 
@@ -853,7 +847,7 @@ public class TutorialManager : MonoBehaviour {
 		ParticleSystem partSystem=getFreeUndoParticleSystem();
 		bool inPlace=false;
 		if (partSystem==null) {
-			GameObject effectGO=(GameObject) Instantiate(undoEffect,myWorldPosition,Quaternion.identity);
+			GameObject effectGO=Instantiate(undoEffect,myWorldPosition,Quaternion.identity);
 			partSystem=effectGO.GetComponent<ParticleSystem>();
 			undoEffectPool.Add(partSystem);
 			effectGO.transform.SetParent(effectsContainer);
@@ -878,7 +872,7 @@ public class TutorialManager : MonoBehaviour {
 				ParticleSystem partSystem=getFreeParticleSystem();
 				bool inPlace=false;
 				if (partSystem==null) {
-					GameObject effectGO=(GameObject) Instantiate(crackEffect,myWorldPosition,Quaternion.identity);
+					GameObject effectGO=Instantiate(crackEffect,myWorldPosition,Quaternion.identity);
 					partSystem=effectGO.GetComponent<ParticleSystem>();
 					crackEffectPool.Add(partSystem);
 					effectGO.transform.SetParent(effectsContainer);
@@ -957,9 +951,9 @@ public class TutorialManager : MonoBehaviour {
 	}
 
 	void initializeDotFromPrefab(int row,int col,int colorNum) {
-		GameObject dotGO=(GameObject) Instantiate(dotPrefab,
+		GameObject dotGO=Instantiate(dotPrefab,
 			dotPrefab.transform.position,Quaternion.Euler(0,0,0));
-		GameObject dotHoleGO=(GameObject) Instantiate(dotHolePrefab,
+		GameObject dotHoleGO=Instantiate(dotHolePrefab,
 			dotHolePrefab.transform.position,Quaternion.Euler(0,0,0));
 
 		float posY=0f;
@@ -993,7 +987,7 @@ public class TutorialManager : MonoBehaviour {
 
 	Link initializeLinkFromPrefab(int rowFrom,int colFrom,int rowTo,int colTo,int colorNum) { 
 
-		GameObject linkGO=(GameObject) Instantiate(linkPrefab,
+		GameObject linkGO=Instantiate(linkPrefab,
 			linkPrefab.transform.position,Quaternion.Euler(0,0,0));
 
 		float linkPosX=(xCoords[colFrom]+xCoords[colTo])/2f;
@@ -1152,10 +1146,8 @@ public class TutorialManager : MonoBehaviour {
 	}
 
 	bool anyDotsFallDown() {
-		bool changes=false;
 		int changedDots=0;
 		for (int col=0;col<boardSize;col++) { 
-			int lastEmptyRow=-1;
 			for (int row=boardSize-1;row>=1;row--) {
 				if (board[row,col]==0) { 
 					if (board[row-1,col]>0) {
@@ -1618,7 +1610,6 @@ public class TutorialManager : MonoBehaviour {
 	}
 
 	IEnumerator backToMenuWithFadeOutEffect() {
-		float time0=Time.realtimeSinceStartup;
 		if (fadeInOutImage!=null) {
 			fadeInOutCanvas.SetActive(true);
 			fadeInOutImage.DOFade(1.0f,0.6f)
@@ -1771,7 +1762,7 @@ public class TutorialManager : MonoBehaviour {
 		Theme myTheme=ThemeManager.Instance.getActualTheme();
 		if (myTheme!=null) {
 			GameObject mySkinPrefab=myTheme.getPrefabResource();
-			mySkin=(GameObject) Instantiate(mySkinPrefab,
+			mySkin=Instantiate(mySkinPrefab,
 				mySkinPrefab.transform.position,Quaternion.Euler(0,0,0));
 			if (myTheme.isBetOnly()) {
 				SpriteRenderer[] skinChildren = mySkin.GetComponentsInChildren<SpriteRenderer>();
@@ -1865,7 +1856,7 @@ public class TutorialManager : MonoBehaviour {
 			yield return new WaitForSeconds(0.3f);
 
 			Vector3 worldPos=Vector3.zero;
-			GameObject effect=(GameObject)Instantiate(coinsEffect,worldPos,Quaternion.identity);
+			GameObject effect=Instantiate(coinsEffect,worldPos,Quaternion.identity);
 
 			int tmpCoinsAward=0;
 			DOTween.To(() => tmpCoinsAward ,(x) => tmpCoinsAward=x , coinsSingleAward, 0.6f);
@@ -1907,7 +1898,7 @@ public class TutorialManager : MonoBehaviour {
 
 		yield return new WaitForSeconds(0.2f);
 
-		GameObject attrEffect=(GameObject)Instantiate(attributeEffect,Vector3.zero,Quaternion.identity);
+		GameObject attrEffect=Instantiate(attributeEffect,Vector3.zero,Quaternion.identity);
 		ParticleSystem partSystem=attrEffect.GetComponent<ParticleSystem>();
 		ParticleSystemRenderer partSystemRender=attrEffect.GetComponent<ParticleSystemRenderer>();
 		if (partSystemRender!=null) { 

@@ -295,9 +295,9 @@ public class AchievsMan : MonoBehaviour
             GameObject newSlot;
 
             if (item.Counter == 100) {
-                newSlot = (GameObject)Instantiate(achievCompleteElemPrefab, achievCompleteElemPrefab.transform.position, Quaternion.Euler(0, 0, 0));
+                newSlot = Instantiate(achievCompleteElemPrefab, achievCompleteElemPrefab.transform.position, Quaternion.Euler(0, 0, 0));
             } else {
-                 newSlot = (GameObject)Instantiate(achievElemPrefab, achievElemPrefab.transform.position, Quaternion.Euler(0, 0, 0));
+                 newSlot = Instantiate(achievElemPrefab, achievElemPrefab.transform.position, Quaternion.Euler(0, 0, 0));
             }
 
             // Base slot move variables depend on ratio type and device size diff - init on screen 3.0 and later more move
@@ -334,7 +334,7 @@ public class AchievsMan : MonoBehaviour
                 elem.setAchievData( item.CategoryName, item.Description, counterState);
 
                 // Check value depend on achiev counter
-                float xPos = (float)counterState / 100.0f;
+                float xPos = counterState / 100.0f;
 
                 elem.setPasek( item.Counter, pasekGradient.Evaluate(xPos) );
             }
@@ -376,7 +376,7 @@ public class AchievsMan : MonoBehaviour
             GameObject skinPrefabResource = theme.getPrefabResource();
 
             // insantiate new skin
-            mySkin = (GameObject)Instantiate(skinPrefabResource, skinPrefabResource.transform.position, Quaternion.Euler(0, 0, 0));
+            mySkin = Instantiate(skinPrefabResource, skinPrefabResource.transform.position, Quaternion.Euler(0, 0, 0));
 
             if (theme.isBetOnly()) {
                 SpriteRenderer[] spRenderers = mySkin.GetComponentsInChildren<SpriteRenderer>();
