@@ -37,11 +37,6 @@ public class AchievsMan : MonoBehaviour
 
     #region Const
 
-    // Const variables for spin effects
-    // Max time of swipe interval
-    private const float SWIPE_MAX_TIME = 1.3f;
-
-
     // Const scale values
     private const float BASE_SLOT_SCALE = 0.4f; 
     private const float SMALL_SLOT_SCALE = 0.2f;
