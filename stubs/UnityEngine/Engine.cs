@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's static services: Time (simulated), Screen (1080x1920), Application, Debug,
-// Input (the phone's back key), LayerMask, scene loading, and the device-only Android bridge and WWW
-// (no device and no network here: no apps are installed and a download brings nothing).
+// Input (the phone's back key), LayerMask, scene loading, the device-only Android bridge (no device here:
+// no apps are installed) and WWW (the wallpaper server is not here: online, a download succeeds and leaves
+// the texture the blank placeholder the code made; offline, it fails).
 using System;
 using System.IO;
 using UnityPlayer;
@@ -100,12 +101,16 @@ namespace UnityEngine
         internal bool isDone { get; set; }
     }
 
-    /// <summary>No network: the request is over at once and brings no bytes.</summary>
+    /// <summary>The request is over at once; it fails if the phone is offline when its error is read.
+    /// Online, the picture is a blank placeholder: the texture stays as the code made it.</summary>
     public class WWW
     {
-        public WWW(string url) { Console.WriteLine("WWW: " + url + " (no network: nothing downloaded)"); }
+        public WWW(string url) { Console.WriteLine("WWW: " + url + " (blank placeholder picture when online)"); }
         public bool isDone { get { return true; } }
-        public string error { get { return "no network"; } }
+        public string error
+        {
+            get { return Application.internetReachability == NetworkReachability.NotReachable ? "no network" : null; }
+        }
         public void LoadImageIntoTexture(Texture2D tex) { }
         public void Dispose() { }
     }

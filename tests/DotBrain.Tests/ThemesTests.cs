@@ -98,11 +98,13 @@ public class ThemesTests : BoardGameTest
         openThemes(200);
         run("offline", "press ThemesChooser.shareThemeBySocialMedia", "show");
         Assert.Contains("You are offline", printed());
-        run("online", "press ThemesChooser.shareThemeBySocialMedia", "wait 1", "show");
-        string s = printed();
-        Assert.DoesNotContain("Share:", s);
-        Assert.Contains("Wallpaper could not be downloaded", s);
+        run("online", "press ThemesChooser.shareThemeBySocialMedia", "wait 1");
+        Assert.Contains("Share: Dot Brain - Look! This game is awesome", printed());
         run("wait 5", "press ThemesChooser.saveThemeToGallery", "wait 1", "show");
+        string s = printed();
+        Assert.Contains("Gallery: saved image sunshine", s);
+        Assert.Contains("Wallpaper saved to the gallery", s);
+        run("wait 5", "press ThemesChooser.saveThemeToGallery", "offline", "wait 1", "show");
         s = printed();
         Assert.DoesNotContain("Gallery: saved image", s);
         Assert.Contains("Wallpaper could not be downloaded", s);
